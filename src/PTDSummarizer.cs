@@ -5,10 +5,7 @@ using Zentevik.Obtedex.TherapyDataContainers;
 using Zentevik.Obtedex.TherapyDataContainers.Base;
 using Zentevik.Obtedex.TherapyDataContainers.PSTD;
 using Zentevik.Obtedex.TherapyDataContainers.PTD;
-using Zentevik.Obtedex.TherapyDataContainers.PTD.Timing;
-using Zentevik.Obtedex.TherapySummarization.Common;
 using Zentevik.Obtedex.TherapyDataContainers.DataParsing.Common;
-using Zentevik.Obtedex.TherapyDataContainers.PTD.v4_0.Ebb;
 
 namespace Zentevik.Obtedex.TherapySummarization.PTD
 {

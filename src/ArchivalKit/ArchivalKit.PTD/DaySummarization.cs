@@ -479,7 +479,7 @@ namespace Zentevik.Obtedex.TherapySummarization.PTD
                 foreach (HistogramCounterAtMeasuredValue histoCounterType in
                     Enum.GetValues(typeof(HistogramCounterAtMeasuredValue)))
                 {
-                    events.Add(histoCounterType, new SortedList<int, List<HistogramCounterAtPressureData>>());
+                    events[histoCounterType] = new SortedList<int, List<HistogramCounterAtPressureData>>();
                 }  
             }
         }
