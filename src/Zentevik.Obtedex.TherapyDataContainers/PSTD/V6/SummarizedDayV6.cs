@@ -93,14 +93,7 @@ namespace Zentevik.Obtedex.TherapyDataContainers.PSTD.V6
         /// </summary>
         public bool GetSummarizedDayStatistic(Statistics statistic, ref float value)
         {
-            float stored;
-            if (DayStatistics.TryGetValue(statistic, out stored))
-            {
-                value = stored;
-                return true;
-            }
-
-            return false;
+            return GetStoredValue(DayStatistics, statistic, ref value);
         }
 
         /// <summary>
@@ -108,19 +101,28 @@ namespace Zentevik.Obtedex.TherapyDataContainers.PSTD.V6
         /// </summary>
         public bool GetSummarizedDaySetting(Settings setting, ref float value)
         {
+            return GetStoredValue(DaySettings, setting, ref value);
+        }
+
+        public void AddPeriodicChannel(RelativeTimePeriodicChannel channel)
+        {
+            PeriodicChannels.Add(channel);
+        }
+
+        #endregion
+
+        #region Private Methods
+
+        private static bool GetStoredValue<TKey>(Dictionary<TKey, float> values, TKey key, ref float value)
+        {
             float stored;
-            if (DaySettings.TryGetValue(setting, out stored))
+            if (values.TryGetValue(key, out stored))
             {
                 value = stored;
                 return true;
             }
 
             return false;
-        }
-
-        public void AddPeriodicChannel(RelativeTimePeriodicChannel channel)
-        {
-            PeriodicChannels.Add(channel);
         }
 
         #endregion
