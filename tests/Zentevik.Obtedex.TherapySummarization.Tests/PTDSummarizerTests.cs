@@ -7,6 +7,7 @@ using Zentevik.Obtedex.TherapyDataContainers.PSTD;
 using Zentevik.Obtedex.TherapyDataContainers.PTD;
 using Zentevik.Obtedex.TherapyDataContainers.PTD.Events;
 using Zentevik.Obtedex.TherapyDataContainers.PTD.Periodic;
+using Zentevik.Obtedex.TherapyDataContainers.PTD.Statistics.Histogram;
 using Zentevik.Obtedex.TherapySummarization.PTD;
 
 namespace Zentevik.Obtedex.TherapySummarization.Tests
@@ -27,6 +28,11 @@ namespace Zentevik.Obtedex.TherapySummarization.Tests
             session.EventLog.Add(TherapyData.Event(DeviceEventCategory.TherapyEventsWithNoDuration, (byte)TherapyEventType.HypoApnea, TimeSpan.FromMinutes(30), TimeSpan.FromSeconds(15), 0));
             session.EventLog.Add(TherapyData.Event(DeviceEventCategory.FlowEvents, 8, TimeSpan.FromMinutes(40), TimeSpan.FromMinutes(4), 15));
             session.EventLog.Add(TherapyData.Event(DeviceEventCategory.FlowEvents, 9, TimeSpan.FromMinutes(40), TimeSpan.FromMinutes(2), 5));
+            session.OximetryHistogram = new OximetryHistogram
+            {
+                new HistogramCountersAtO2SaturationLevel(95) { new HistogramCounterStatistic(HistogramCounterTypes.O2SaturationSeconds, 600) },
+                new HistogramCountersAtO2SaturationLevel(95) { new HistogramCounterStatistic(HistogramCounterTypes.O2SaturationSeconds, 300) }
+            };
 
             SummarizationReturnStatus result = TherapyData.Summarize(new List<PatientTherapyDeviceData> { TherapyData.Ptd(1, TransportTypes.PAPII, session) });
 
@@ -48,6 +54,7 @@ namespace Zentevik.Obtedex.TherapySummarization.Tests
             Assert.Single(summarizedSession.SessionEvents[SessionEvents.HypopneaSegment]);
             Assert.Single(summarizedSession.SessionEvents[SessionEvents.IsMaskConnected]);
             Assert.Equal(3f, summarizedSession.EventsAtPressureHistogram[HistogramCounterAtMeasuredValue.Apnea][10].CpapCounterAtPressure);
+            Assert.Equal(900f, summarizedSession.EventsAtOximetryLevelHistogram[HistogramCounterAtMeasuredValue.SecondsAtPressure][95].CounterAtOximetryLevel);
             RelativeTimePeriodicData maxIpap = Assert.Single(summarizedSession.MaxIpapPressurePeriodic);
             Assert.Equal(TimeSpan.FromMinutes(40), maxIpap.RelativeTime);
             Assert.Equal(new[] { 15, 15 }, maxIpap.PeriodicData);

@@ -87,7 +87,7 @@ namespace Zentevik.Obtedex.TherapySummarization.PTD
                 if (histogramCountersAt != null)
                 {
                     histogramCountersAt.DeviceDataSource = source;
-                    histogramCountersAt.CounterAtOximetryLevel = (Single)hcs.StatValue;
+                    histogramCountersAt.CounterAtOximetryLevel += (Single)hcs.StatValue;
                 }
             }
         }
