@@ -507,7 +507,11 @@ namespace Zentevik.Obtedex.TherapySummarization.PTD
                     {
                         continue;
                     }
-                    splitDaysIntersectingSS.Add(matchSess);
+                    if (splitDaysIntersectingSS.Any(s => ((SessionInfoV6)((SummarizedSessionV4)s).Information).SessionID == ((SessionInfoV6)((SummarizedSessionV4)matchSess).Information).SessionID
+                        && ((SessionInfoV6)((SummarizedSessionV4)s).Information).StartTime == sessionStartTime) == false)
+                    {
+                        splitDaysIntersectingSS.Add(matchSess);
+                    }
                 }
             }
 
@@ -750,7 +754,7 @@ namespace Zentevik.Obtedex.TherapySummarization.PTD
             AddStatisticAverageIfDurationGTZero(ref mergedDay, Statistics.PartialObstructCSR, calcsValues.pctNightCSR);
 
             AddStatisticAverageIfDurationGTZero(ref mergedDay, Statistics.BreathRateAverage, calcsValues.breathRate);
-            AddStatisticIfDurationGTZero(ref mergedDay, Statistics.AHINRAH, calcsValues.apneaCount);
+            AddStatisticIfDurationGTZero(ref mergedDay, Statistics.ApneaCount, calcsValues.apneaCount);
             AddStatisticIfDurationGTZero(ref mergedDay, Statistics.MaxIPAP, calcsValues.avgPeakIpap);
 
             //Bi-Level
