@@ -4,9 +4,6 @@ using System.Text;
 
 using Zentevik.Obtedex.TherapyDataContainers.Base;
 using Zentevik.Obtedex.TherapyDataContainers.PSTD;
-using Zentevik.Obtedex.TherapyDataContainers.PSTD.V3;
-using Zentevik.Obtedex.TherapyDataContainers.PSTD.V4;
-using Zentevik.Obtedex.TherapyDataContainers.PSTD.V6;
 
 using Encore.Logger;
 
@@ -31,14 +28,14 @@ namespace Zentevik.Obtedex.TherapySummarization.PTD
 
       try
       {
-        IList<SummarizedDay> storedDays = this._pstdState.GetDayStorageDuplicateCandidates(((PatientSummarizedTherapyDataV4)pstd).SummarizedDays.Keys);
+        IList<SummarizedDay> storedDays = this._pstdState.GetDayStorageDuplicateCandidates(pstd.SummarizedDays.Keys);
         DuplicateType duplicateType = DuplicateType.No_Duplicates;
 
         foreach (SummarizedDay storedSummarizedDay in storedDays)
         {
-          SummarizedDay newSummarizedDay = ((PatientSummarizedTherapyDataV4)pstd).SummarizedDays[((SummarizedDayV6)storedSummarizedDay).Day];
-          SortedList<DateTime, DaySessionInfo> storedDayIS = ((SummarizedDayV6)storedSummarizedDay).IntersectingSessions;
-          SortedList<DateTime, DaySessionInfo> newDayIS = ((SummarizedDayV6)newSummarizedDay).IntersectingSessions;
+          SummarizedDay newSummarizedDay = pstd.SummarizedDays[storedSummarizedDay.Day];
+          SortedList<DateTime, DaySessionInfo> storedDayIS = storedSummarizedDay.IntersectingSessions;
+          SortedList<DateTime, DaySessionInfo> newDayIS = newSummarizedDay.IntersectingSessions;
           if (storedDayIS.Count == 0 && newDayIS.Count == 0)
           {
             duplicateType = DuplicateType.No_Intersecting_Sessions;
@@ -52,7 +49,7 @@ namespace Zentevik.Obtedex.TherapySummarization.PTD
             duplicateType = this.DetermineDuplicateType(storedDayIS, newDayIS);
           }
 
-          ((SummarizedDayV6)newSummarizedDay).Suspect = duplicateType == DuplicateType.Duplicates_Suspect;
+          newSummarizedDay.Suspect = duplicateType == DuplicateType.Duplicates_Suspect;
         }
       }
       catch (Exception)
@@ -123,8 +120,8 @@ namespace Zentevik.Obtedex.TherapySummarization.PTD
             storedSessionIndex++;
             newSessionIndex++;
           }
-          else if (((((SessionInfoV6)((DaySessionInfoV3)storedSession).SessionInfo).Transport == TransportTypes.Direct)
-                    || (((SessionInfoV6)((DaySessionInfoV3)newSession).SessionInfo).Transport == TransportTypes.Direct))
+          else if (((storedSession.SessionInfo.Transport == TransportTypes.Direct)
+                    || (newSession.SessionInfo.Transport == TransportTypes.Direct))
                    && AreSessionsDSTDuplicate(storedSession, newSession))
           {
             storedSessionIndex++;
@@ -136,7 +133,7 @@ namespace Zentevik.Obtedex.TherapySummarization.PTD
             duplicateType = DuplicateType.Duplicates_Suspect;
             break;
           }
-          else if (((DaySessionInfoV3)storedSession).DayRelativeStartTime < ((DaySessionInfoV3)newSession).DayRelativeStartTime)
+          else if (storedSession.DayRelativeStartTime < newSession.DayRelativeStartTime)
           {
             // The currently stored session starts first so test the one after it
             // against the new data.
@@ -165,24 +162,24 @@ namespace Zentevik.Obtedex.TherapySummarization.PTD
     {
       StringBuilder sb = new StringBuilder("DayDuplicateProcessor - Suspect data, Sessions Intersect.   ");
       sb.AppendFormat("Left session StartTime: {0}, Duration: {1}, Serial Number: {2}, Model Number: {3}   ",
-        ((SessionInfoV6)((DaySessionInfoV3)left).SessionInfo).StartTime,
-        ((SessionInfoV6)((DaySessionInfoV3)left).SessionInfo).Duration,
-        ((SessionInfoV6)((DaySessionInfoV3)left).SessionInfo).DeviceSerialNumber,
-        ((SessionInfoV6)((DaySessionInfoV3)left).SessionInfo).DeviceModelNumber);
+        left.SessionInfo.StartTime,
+        left.SessionInfo.Duration,
+        left.SessionInfo.DeviceSerialNumber,
+        left.SessionInfo.DeviceModelNumber);
       sb.AppendFormat("Right session StartTime: {0}, Duration: {1}, Serial Number: {2}, Model Number: {3}   ",
-        ((SessionInfoV6)((DaySessionInfoV3)right).SessionInfo).StartTime,
-        ((SessionInfoV6)((DaySessionInfoV3)right).SessionInfo).Duration,
-        ((SessionInfoV6)((DaySessionInfoV3)right).SessionInfo).DeviceSerialNumber,
-        ((SessionInfoV6)((DaySessionInfoV3)right).SessionInfo).DeviceModelNumber);
+        right.SessionInfo.StartTime,
+        right.SessionInfo.Duration,
+        right.SessionInfo.DeviceSerialNumber,
+        right.SessionInfo.DeviceModelNumber);
       return sb.ToString();
     }
 
     private static bool DoSessionsIntersect(DaySessionInfo storedDay, DaySessionInfo newDay)
     {
-      DateTime storedSessionStartTime = ((DaySessionInfoV3)storedDay).DayRelativeStartTime;
-      DateTime storedSessionStopTime = ((DaySessionInfoV3)storedDay).DayRelativeStartTime + ((SessionInfoV6)((DaySessionInfoV3)storedDay).SessionInfo).Duration;
-      DateTime newSessionStartTime = ((DaySessionInfoV3)newDay).DayRelativeStartTime;
-      DateTime newSessionStopTime = ((DaySessionInfoV3)newDay).DayRelativeStartTime + ((SessionInfoV6)((DaySessionInfoV3)newDay).SessionInfo).Duration;
+      DateTime storedSessionStartTime = storedDay.DayRelativeStartTime;
+      DateTime storedSessionStopTime = storedDay.DayRelativeStartTime + storedDay.SessionInfo.Duration;
+      DateTime newSessionStartTime = newDay.DayRelativeStartTime;
+      DateTime newSessionStopTime = newDay.DayRelativeStartTime + newDay.SessionInfo.Duration;
 
       if ((storedSessionStartTime == newSessionStartTime)
         || ((storedSessionStartTime < newSessionStartTime) && (newSessionStartTime < storedSessionStopTime))
@@ -196,11 +193,11 @@ namespace Zentevik.Obtedex.TherapySummarization.PTD
 
     private static bool AreSessionsExactDuplicate(DaySessionInfo fromStoredDay, DaySessionInfo fromNewDay)
     {
-      if ((((SessionInfoV6)((DaySessionInfoV3)fromStoredDay).SessionInfo).StartTime == ((SessionInfoV6)((DaySessionInfoV3)fromNewDay).SessionInfo).StartTime)
-        && (AreTimesApproximatelyEqual(((SessionInfoV6)((DaySessionInfoV3)fromStoredDay).SessionInfo).Duration, ((SessionInfoV6)((DaySessionInfoV3)fromNewDay).SessionInfo).Duration))
-        && (((SessionInfoV6)((DaySessionInfoV3)fromStoredDay).SessionInfo).DeviceSerialNumber == ((SessionInfoV6)((DaySessionInfoV3)fromNewDay).SessionInfo).DeviceSerialNumber)
-        && (((SessionInfoV6)((DaySessionInfoV3)fromStoredDay).SessionInfo).TherapyMode == ((SessionInfoV6)((DaySessionInfoV3)fromNewDay).SessionInfo).TherapyMode)
-        && (((SessionInfoV6)((DaySessionInfoV3)fromStoredDay).SessionInfo).SessionID == ((SessionInfoV6)((DaySessionInfoV3)fromNewDay).SessionInfo).SessionID))
+      if ((fromStoredDay.SessionInfo.StartTime == fromNewDay.SessionInfo.StartTime)
+        && (AreTimesApproximatelyEqual(fromStoredDay.SessionInfo.Duration, fromNewDay.SessionInfo.Duration))
+        && (fromStoredDay.SessionInfo.DeviceSerialNumber == fromNewDay.SessionInfo.DeviceSerialNumber)
+        && (fromStoredDay.SessionInfo.TherapyMode == fromNewDay.SessionInfo.TherapyMode)
+        && (fromStoredDay.SessionInfo.SessionID == fromNewDay.SessionInfo.SessionID))
       {
         return true;
       }
@@ -210,7 +207,7 @@ namespace Zentevik.Obtedex.TherapySummarization.PTD
 
     private bool AreSessionsDSTDuplicate(DaySessionInfo fromStoredDay, DaySessionInfo fromNewDay)
     {
-      TransportTypes transport = ((SessionInfoV6)((DaySessionInfoV3)fromStoredDay).SessionInfo).Transport;
+      TransportTypes transport = fromStoredDay.SessionInfo.Transport;
       bool startTimeShiftEqual = false;
       bool durationShiftPositive = false;
       bool durationShiftNegative = false;
@@ -218,8 +215,8 @@ namespace Zentevik.Obtedex.TherapySummarization.PTD
       for (int i = (int)(valueNegativeOne); (valueNegativeOne <= i && i <= 1); i++)
       {
         TimeSpan timeShift = TimeSpan.FromHours(i);
-        startTimeShiftEqual = (((SessionInfoV6)((DaySessionInfoV3)fromStoredDay).SessionInfo).StartTime + timeShift == ((SessionInfoV6)((DaySessionInfoV3)fromNewDay).SessionInfo).StartTime)
-            && (AreTimesApproximatelyEqual(((SessionInfoV6)((DaySessionInfoV3)fromStoredDay).SessionInfo).Duration, ((SessionInfoV6)((DaySessionInfoV3)fromNewDay).SessionInfo).Duration));
+        startTimeShiftEqual = (fromStoredDay.SessionInfo.StartTime + timeShift == fromNewDay.SessionInfo.StartTime)
+            && (AreTimesApproximatelyEqual(fromStoredDay.SessionInfo.Duration, fromNewDay.SessionInfo.Duration));
 
         if (startTimeShiftEqual)
         {
@@ -232,17 +229,17 @@ namespace Zentevik.Obtedex.TherapySummarization.PTD
 			{
 				// Most likely scenario for times to be off is 1 hour.
 
-				durationShiftPositive = (((SessionInfoV6)((DaySessionInfoV3)fromStoredDay).SessionInfo).StartTime == ((SessionInfoV6)((DaySessionInfoV3)fromNewDay).SessionInfo).StartTime)
-				&& (AreTimesApproximatelyEqual(((SessionInfoV6)((DaySessionInfoV3)fromStoredDay).SessionInfo).Duration, (((SessionInfoV6)((DaySessionInfoV3)fromNewDay).SessionInfo).Duration) - durationShift));
+				durationShiftPositive = (fromStoredDay.SessionInfo.StartTime == fromNewDay.SessionInfo.StartTime)
+				&& (AreTimesApproximatelyEqual(fromStoredDay.SessionInfo.Duration, fromNewDay.SessionInfo.Duration - durationShift));
 
-        durationShiftNegative = (((SessionInfoV6)((DaySessionInfoV3)fromStoredDay).SessionInfo).StartTime == (((SessionInfoV6)((DaySessionInfoV3)fromNewDay).SessionInfo).StartTime) - durationShift && AreTimesApproximatelyEqual(((SessionInfoV6)(((DaySessionInfoV3)fromStoredDay).SessionInfo)).Duration, (((SessionInfoV6)((DaySessionInfoV3)fromNewDay).SessionInfo).Duration + durationShift)));
+        durationShiftNegative = (fromStoredDay.SessionInfo.StartTime == fromNewDay.SessionInfo.StartTime - durationShift && AreTimesApproximatelyEqual(fromStoredDay.SessionInfo.Duration, (fromNewDay.SessionInfo.Duration + durationShift)));
 			}
 			else if (transport == TransportTypes.Direct)
 			{
-				durationShiftPositive = (((SessionInfoV6)((DaySessionInfoV3)fromStoredDay).SessionInfo).StartTime == ((SessionInfoV6)((DaySessionInfoV3)fromNewDay).SessionInfo).StartTime)
-				&& (AreTimesApproximatelyEqual(((SessionInfoV6)((DaySessionInfoV3)fromStoredDay).SessionInfo).Duration, (((SessionInfoV6)((DaySessionInfoV3)fromNewDay).SessionInfo).Duration + durationShift)));
+				durationShiftPositive = (fromStoredDay.SessionInfo.StartTime == fromNewDay.SessionInfo.StartTime)
+				&& (AreTimesApproximatelyEqual(fromStoredDay.SessionInfo.Duration, (fromNewDay.SessionInfo.Duration + durationShift)));
 
-				durationShiftNegative = (((SessionInfoV6)((DaySessionInfoV3)fromStoredDay).SessionInfo).StartTime == (((SessionInfoV6)((DaySessionInfoV3)fromNewDay).SessionInfo).StartTime + durationShift) && AreTimesApproximatelyEqual(((SessionInfoV6)(((DaySessionInfoV3)fromStoredDay).SessionInfo)).Duration, (((SessionInfoV6)((DaySessionInfoV3)fromNewDay).SessionInfo).Duration - durationShift)));
+				durationShiftNegative = (fromStoredDay.SessionInfo.StartTime == (fromNewDay.SessionInfo.StartTime + durationShift) && AreTimesApproximatelyEqual(fromStoredDay.SessionInfo.Duration, (fromNewDay.SessionInfo.Duration - durationShift)));
 			}
 
 			if (durationShiftPositive || durationShiftNegative)

@@ -54,10 +54,9 @@ namespace Zentevik.Obtedex.TherapySummarization.PTD
         /// <param name="dsi">Day session inormation.</param>
         public void AddSummarizedSessionForCalculation(SummarizedSession ss, Zentevik.Obtedex.TherapyDataContainers.PSTD.DaySessionInfo dsi)
         {
-            Zentevik.Obtedex.TherapyDataContainers.PSTD.V3.DaySessionInfoV3 localDSI = (Zentevik.Obtedex.TherapyDataContainers.PSTD.V3.DaySessionInfoV3)dsi;
-            TimeSpan dayIncConnect = localDSI.SessionConnectDurationInDay;
-            TimeSpan totalConnect = localDSI.TotalConnect;
-            TherapyModes mode = ((Zentevik.Obtedex.TherapyDataContainers.PSTD.V6.SessionInfoV6)localDSI.SessionInfo).TherapyMode;
+            TimeSpan dayIncConnect = dsi.SessionConnectDurationInDay;
+            TimeSpan totalConnect = dsi.TotalConnect;
+            TherapyModes mode = dsi.SessionInfo.TherapyMode;
 
             if (ss != null)
             {
@@ -67,9 +66,9 @@ namespace Zentevik.Obtedex.TherapySummarization.PTD
                     durationInDayFraction = dayIncConnect.TotalSeconds / totalConnect.TotalSeconds;
                 }
 
-                if (((Zentevik.Obtedex.TherapyDataContainers.PSTD.V4.SummarizedSessionV4)ss).EventsAtPressureHistogram != null)
+                if (ss.EventsAtPressureHistogram != null)
                 {
-                    foreach (KeyValuePair<HistogramCounterAtMeasuredValue, SortedList<Int32, HistogramCounterAtPressureData>> kvp in ((Zentevik.Obtedex.TherapyDataContainers.PSTD.V4.SummarizedSessionV4)ss).EventsAtPressureHistogram)
+                    foreach (KeyValuePair<HistogramCounterAtMeasuredValue, SortedList<Int32, HistogramCounterAtPressureData>> kvp in ss.EventsAtPressureHistogram)
                     {
                         HistogramCounterAtMeasuredValue measuredValue = kvp.Key;
                         foreach (KeyValuePair<Int32, HistogramCounterAtPressureData> pressureData in kvp.Value)

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Zentevik.Obtedex.TherapyDataContainers.PTD;
 using Zentevik.Obtedex.TherapyDataContainers;
 using Zentevik.Obtedex.TherapyDataContainers.PSTD;
-using Zentevik.Obtedex.TherapyDataContainers.PSTD.V3;
 using Zentevik.Obtedex.TherapyDataContainers.Base;
 using Zentevik.Obtedex.TherapyDataContainers.DataParsing.Common;
 

@@ -5,8 +5,6 @@ using Zentevik.Obtedex.TherapyDataContainers.PSTD;
 using Zentevik.Obtedex.TherapyDataContainers.PTD;
 using Zentevik.Obtedex.TherapyDataContainers.PTD.Statistics;
 using Zentevik.Obtedex.TherapyDataContainers.PTD.Statistics.SessionSummary;
-using V3 = Zentevik.Obtedex.TherapyDataContainers.PSTD.V3;
-using V4 = Zentevik.Obtedex.TherapyDataContainers.PSTD.V4;
 
 namespace Zentevik.Obtedex.TherapySummarization.PTD
 {
@@ -113,9 +111,9 @@ namespace Zentevik.Obtedex.TherapySummarization.PTD
             //Statistics
             if (ss != null)
             {
-                if (((V4.SummarizedSessionV4) ss).SessionStatistics != null)
+                if (ss.SessionStatistics != null)
                 {
-                    foreach (KeyValuePair<Statistics, float> pair in ((V4.SummarizedSessionV4) ss).SessionStatistics)
+                    foreach (KeyValuePair<Statistics, float> pair in ss.SessionStatistics)
                     {
                         Statistics stat = pair.Key;
                         float value = pair.Value;
@@ -127,20 +125,20 @@ namespace Zentevik.Obtedex.TherapySummarization.PTD
                 }
 
                 //Settings
-                if (((V4.SummarizedSessionV4) ss).SessionSettings != null)
+                if (ss.SessionSettings != null)
                 {
 
                     //Add in Zero humidifier settings if humidifier is not attached for the duration of the whole day
-                    if (!((V4.SummarizedSessionV4) ss).SessionSettings.ContainsKey(Settings.HumidifierAttached))
+                    if (!ss.SessionSettings.ContainsKey(Settings.HumidifierAttached))
                     {
-                        if (((V4.SummarizedSessionV4) ss).SessionSettings.Where(t => t.Key == Settings.HumidifierEnabled && !(t.Value == valueNegativeOne)).Count() > 0)
+                        if (ss.SessionSettings.Where(t => t.Key == Settings.HumidifierEnabled && !(t.Value == valueNegativeOne)).Count() > 0)
                         {
                             summaryContainer.humidifierSetting.AddValue(0.0F);
                             summaryContainer.humidifierSetting.TotalDuration +=
-                                ((V3.DaySessionInfoV3)dsi).SessionConnectDurationInDay;
+                                dsi.SessionConnectDurationInDay;
                         }
                     }
-                    foreach (KeyValuePair<Settings, float> pair in ((V4.SummarizedSessionV4) ss).SessionSettings)
+                    foreach (KeyValuePair<Settings, float> pair in ss.SessionSettings)
                     {
                         Settings stat = pair.Key;
                         float value = pair.Value;
@@ -159,7 +157,7 @@ namespace Zentevik.Obtedex.TherapySummarization.PTD
         private void SetSetting(Settings stat, float value, DaySessionInfo dsi, SummarizedSession ss, out bool humidfierSettingDetected)
         {
             humidfierSettingDetected = false;
-            TimeSpan duration = ((V3.DaySessionInfoV3)dsi).SessionConnectDurationInDay;
+            TimeSpan duration = dsi.SessionConnectDurationInDay;
             SummaryContainer.ValuePair data;
             switch (stat)
             {
@@ -291,42 +289,42 @@ namespace Zentevik.Obtedex.TherapySummarization.PTD
                     summaryContainer.autoCheckStatsCapable.TotalDuration += duration;
                     break;
                 case Settings.HeatedTubeEnabled:
-                    if (((V4.SummarizedSessionV4) ss).SessionStatistics.ContainsKey(Statistics.HeatedTubeTemperatureSetting))
+                    if (ss.SessionStatistics.ContainsKey(Statistics.HeatedTubeTemperatureSetting))
                     {
                         if (currentAverageHeatedTubeSetting != valueNegativeOne &&
-                            currentAverageHeatedTubeSetting != ((V4.SummarizedSessionV4) ss).SessionStatistics[Statistics.HeatedTubeTemperatureSetting])
+                            currentAverageHeatedTubeSetting != ss.SessionStatistics[Statistics.HeatedTubeTemperatureSetting])
                         {
                             lastHeatedTubeSettingVaries = 1;
                         }
-                        currentAverageHeatedTubeSetting = ((V4.SummarizedSessionV4) ss).SessionStatistics[Statistics.HeatedTubeTemperatureSetting];
+                        currentAverageHeatedTubeSetting = ss.SessionStatistics[Statistics.HeatedTubeTemperatureSetting];
                     }
                     summaryContainer.heatedTubeSettingVaries.SetValue(lastHeatedTubeSettingVaries | (uint)value);
                     summaryContainer.heatedTubeSettingVaries.TotalDuration += duration;
                     lastHeatedTubeSettingVaries |= (uint)value;
                     break;
                 case Settings.HumidificationLevel:
-                    if (((V4.SummarizedSessionV4) ss).SessionStatistics.ContainsKey(Statistics.HumidifierTemperatureSetting))
+                    if (ss.SessionStatistics.ContainsKey(Statistics.HumidifierTemperatureSetting))
                     {
                         if (currentAverageHumidifierSetting != valueNegativeOne &&
-                            currentAverageHumidifierSetting != ((V4.SummarizedSessionV4) ss).SessionStatistics[Statistics.HumidifierTemperatureSetting])
+                            currentAverageHumidifierSetting != ss.SessionStatistics[Statistics.HumidifierTemperatureSetting])
                         {
                             lastHumidifierSettingVaries = 1;
                         }
-                        currentAverageHumidifierSetting = ((V4.SummarizedSessionV4) ss).SessionStatistics[Statistics.HumidifierTemperatureSetting];
+                        currentAverageHumidifierSetting = ss.SessionStatistics[Statistics.HumidifierTemperatureSetting];
                     }
                     summaryContainer.humidifierSettingVaries.SetValue(lastHumidifierSettingVaries | (uint)value);
                     summaryContainer.humidifierSettingVaries.TotalDuration += duration;
                     lastHumidifierSettingVaries |= (uint)value;
                     break;
                 case Settings.SystemOneHumidityLevel:
-                    if (((V4.SummarizedSessionV4) ss).SessionStatistics.ContainsKey(Statistics.HumidityLevelSetting))
+                    if (ss.SessionStatistics.ContainsKey(Statistics.HumidityLevelSetting))
                     {
                         if (currentAverageHumidityLevelSetting != valueNegativeOne &&
-                            currentAverageHumidityLevelSetting != ((V4.SummarizedSessionV4) ss).SessionStatistics[Statistics.HumidityLevelSetting])
+                            currentAverageHumidityLevelSetting != ss.SessionStatistics[Statistics.HumidityLevelSetting])
                         {
                             lastHumidityLevelSettingVaries = 1;
                         }
-                        currentAverageHumidityLevelSetting = ((V4.SummarizedSessionV4) ss).SessionStatistics[Statistics.HumidityLevelSetting];
+                        currentAverageHumidityLevelSetting = ss.SessionStatistics[Statistics.HumidityLevelSetting];
                     }
                     summaryContainer.humidityLevelSettingVaries.SetValue(lastHumidityLevelSettingVaries | (uint)value);
                     summaryContainer.humidityLevelSettingVaries.TotalDuration += duration;
@@ -362,8 +360,8 @@ namespace Zentevik.Obtedex.TherapySummarization.PTD
         }
         private void SetStatistic(Statistics stat, float value, DaySessionInfo dsi, SummarizedSession ss)
         {
-            TimeSpan duration = ((V3.DaySessionInfoV3)dsi).SessionConnectDurationInDay;
-            TimeSpan sessionConnectDuration = ((V3.DaySessionInfoV3)dsi).TotalConnect;
+            TimeSpan duration = dsi.SessionConnectDurationInDay;
+            TimeSpan sessionConnectDuration = dsi.TotalConnect;
 
             if (sessionConnectDuration.TotalSeconds > 0.0)
             {
@@ -750,8 +748,8 @@ namespace Zentevik.Obtedex.TherapySummarization.PTD
                             break;
                         }
 
-                        summaryContainer.avgHumidityLevelSetting.AddValue(((V4.SummarizedSessionV4) ss).SessionStatistics[Statistics.HeatedTubeHumidifierModeDuration] * value);
-                        summaryContainer.avgHumidityLevelSetting.TotalDuration += TimeSpan.FromSeconds(((V4.SummarizedSessionV4) ss).SessionStatistics[Statistics.HeatedTubeHumidifierModeDuration]);
+                        summaryContainer.avgHumidityLevelSetting.AddValue(ss.SessionStatistics[Statistics.HeatedTubeHumidifierModeDuration] * value);
+                        summaryContainer.avgHumidityLevelSetting.TotalDuration += TimeSpan.FromSeconds(ss.SessionStatistics[Statistics.HeatedTubeHumidifierModeDuration]);
                         break;
                     case Statistics.HumidifierTemperatureSetting:
                         if (value == valueNegativeOne)
@@ -759,8 +757,8 @@ namespace Zentevik.Obtedex.TherapySummarization.PTD
                             break;
                         }
 
-                        var total = ((V4.SummarizedSessionV4) ss).SessionStatistics[Statistics.ClassicHumidifierModeDuration] +
-                                      ((V4.SummarizedSessionV4) ss).SessionStatistics[Statistics.SystemOneHumidifierModeDuration];
+                        var total = ss.SessionStatistics[Statistics.ClassicHumidifierModeDuration] +
+                                      ss.SessionStatistics[Statistics.SystemOneHumidifierModeDuration];
                         summaryContainer.avgHumidifierSetting.AddValue(total * value);
                         summaryContainer.avgHumidifierSetting.TotalDuration +=
                             TimeSpan.FromSeconds(total);
@@ -771,9 +769,9 @@ namespace Zentevik.Obtedex.TherapySummarization.PTD
                             break;
                         }
 
-                        summaryContainer.avgHeatedTubeSetting.AddValue(((V4.SummarizedSessionV4) ss).SessionStatistics[Statistics.HeatedTubeHumidifierModeDuration] * value);
+                        summaryContainer.avgHeatedTubeSetting.AddValue(ss.SessionStatistics[Statistics.HeatedTubeHumidifierModeDuration] * value);
                         summaryContainer.avgHeatedTubeSetting.TotalDuration +=
-                            TimeSpan.FromSeconds(((V4.SummarizedSessionV4) ss).SessionStatistics[Statistics.HeatedTubeHumidifierModeDuration]);
+                            TimeSpan.FromSeconds(ss.SessionStatistics[Statistics.HeatedTubeHumidifierModeDuration]);
                         break;
                     case Statistics.AmbientTemperature:
                         summaryContainer.avgAmbientTemperatureCelcius.AddValue((float)duration.TotalSeconds * value);

@@ -6,7 +6,6 @@ using System.Linq;
 using Zentevik.Obtedex.TherapyDataContainers.PTD;
 using Zentevik.Obtedex.TherapyDataContainers.PTD.Events;
 using Zentevik.Obtedex.TherapyDataContainers.PSTD;
-using Zentevik.Obtedex.TherapyDataContainers.PSTD.V3;
 
 #endregion
 
@@ -306,7 +305,7 @@ namespace Zentevik.Obtedex.TherapySummarization.PTD
         private static void DetermineConnectTimeOfSession(ref TimeSpan connectDayDuration, ref TimeSpan totalConnect, List<RelativeTimeData> sessionConnectTimes,
             DateTime sessionStart, DateTime currentDay, DateTime nextDay)
         {
-            foreach (RelativeTimeDataV3 connectTime in sessionConnectTimes)
+            foreach (RelativeTimeData connectTime in sessionConnectTimes)
             {
                 DateTime connect = sessionStart + connectTime.RelativeTime;
                 DateTime disconnect = sessionStart + connectTime.RelativeTime + connectTime.Duration;

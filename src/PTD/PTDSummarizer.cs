@@ -6,8 +6,6 @@ using Encore.Logger;
 using Zentevik.Obtedex.TherapyDataContainers.Base;
 using Zentevik.Obtedex.TherapyDataContainers.PTD;
 using Zentevik.Obtedex.TherapyDataContainers.PSTD;
-using Zentevik.Obtedex.TherapyDataContainers.PSTD.V4;
-using Zentevik.Obtedex.TherapyDataContainers.PSTD.V6;
 
 namespace Zentevik.Obtedex.TherapySummarization.PTD
 {
@@ -188,7 +186,7 @@ namespace Zentevik.Obtedex.TherapySummarization.PTD
 
             return new SummarizeDetailedDaysReturnStatus
             {
-                SummarizedDays = status.PSTD == null ? null : ((PatientSummarizedTherapyDataV4)status.PSTD).SummarizedDays,
+                SummarizedDays = status.PSTD == null ? null : status.PSTD.SummarizedDays,
                 Status = status.Status,
                 SuspectData = status.SuspectData
             };
@@ -329,12 +327,11 @@ namespace Zentevik.Obtedex.TherapySummarization.PTD
                         };
 
 
-                        SummarizedDayV6 summarizedDay = day;
                         SortedList<DateTime, DaySessionInfo> intersectingSessions;
 
                         if (_dayStorage.GetSessionsIntersectingDay(summarizedDate, out intersectingSessions) == true)
                         {
-                            summarizedDay.IntersectingSessions = intersectingSessions;
+                            day.IntersectingSessions = intersectingSessions;
                         }
 
                         if(_dayStorage.GetRelativeTimePeriodicChannels().ContainsKey(summarizedDate))
@@ -342,7 +339,7 @@ namespace Zentevik.Obtedex.TherapySummarization.PTD
                             List<RelativeTimePeriodicChannel> periodicChannels = _dayStorage.GetRelativeTimePeriodicChannels()[summarizedDate];
                             foreach (var periodicChannel in periodicChannels)
                             {
-                                summarizedDay.AddPeriodicChannel(periodicChannel);
+                                day.AddPeriodicChannel(periodicChannel);
                             }
                         }
 

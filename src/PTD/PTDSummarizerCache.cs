@@ -5,9 +5,6 @@ using Zentevik.Obtedex.TherapyDataContainers;
 using Zentevik.Obtedex.TherapyDataContainers.Base;
 using Zentevik.Obtedex.TherapyDataContainers.PSTD;
 using Zentevik.Obtedex.TherapyDataContainers.PTD;
-using Zentevik.Obtedex.TherapyDataContainers.PSTD.V3;
-using Zentevik.Obtedex.TherapyDataContainers.PSTD.V4;
-using Zentevik.Obtedex.TherapyDataContainers.PSTD.V6;
 
 namespace Zentevik.Obtedex.TherapySummarization.PTD
 {
@@ -73,9 +70,9 @@ namespace Zentevik.Obtedex.TherapySummarization.PTD
             {
                 foreach (PSTDWrapper pstdWrapper in _pstds)
                 {
-                    if (((PatientSummarizedTherapyDataV4)pstdWrapper.PSTD).SummaryStartDay <= possibleDuplicateDay &&
-                        ((PatientSummarizedTherapyDataV4)pstdWrapper.PSTD).SummaryEndDay >= possibleDuplicateDay &&
-                        ((PatientSummarizedTherapyDataV4)pstdWrapper.PSTD).SummarizedDays.TryGetValue(possibleDuplicateDay, out day))
+                    if (pstdWrapper.PSTD.SummaryStartDay <= possibleDuplicateDay &&
+                        pstdWrapper.PSTD.SummaryEndDay >= possibleDuplicateDay &&
+                        pstdWrapper.PSTD.SummarizedDays.TryGetValue(possibleDuplicateDay, out day))
                     {
                         foundDays.Add(day);
                     }
@@ -91,36 +88,36 @@ namespace Zentevik.Obtedex.TherapySummarization.PTD
 
             foreach (PSTDWrapper pstdWrapper in _pstds)
             {
-                if (((PatientSummarizedTherapyDataV4)pstdWrapper.PSTD).InteractionID != null &&
-                    ((PatientSummarizedTherapyDataV4)pstdWrapper.PSTD).InteractionID > 0 &&
-                    suspectTherapyData.SuspectDownloads.Contains(((PatientSummarizedTherapyDataV4)pstdWrapper.PSTD).InteractionID.Value) == false)
+                if (pstdWrapper.PSTD.InteractionID != null &&
+                    pstdWrapper.PSTD.InteractionID > 0 &&
+                    suspectTherapyData.SuspectDownloads.Contains(pstdWrapper.PSTD.InteractionID.Value) == false)
                 {
-                    if (((PatientSummarizedTherapyDataV4)pstdWrapper.PSTD).SummarizedDays.Values.FirstOrDefault(T => ((SummarizedDayV6)T).Suspect) != null ||
-                        ((PatientSummarizedTherapyDataV4)pstdWrapper.PSTD).SummarizedSessions.Values.FirstOrDefault(T => ((SummarizedSessionV4)T).Suspect) != null)
+                    if (pstdWrapper.PSTD.SummarizedDays.Values.FirstOrDefault(T => T.Suspect) != null ||
+                        pstdWrapper.PSTD.SummarizedSessions.Values.FirstOrDefault(T => T.Suspect) != null)
                     {
-                        suspectTherapyData.SuspectDownloads.Add(((PatientSummarizedTherapyDataV4)pstdWrapper.PSTD).InteractionID.Value);
+                        suspectTherapyData.SuspectDownloads.Add(pstdWrapper.PSTD.InteractionID.Value);
                     }
                 }
 
-                foreach (SummarizedDay day in ((PatientSummarizedTherapyDataV4)pstdWrapper.PSTD).SummarizedDays.Values)
+                foreach (SummarizedDay day in pstdWrapper.PSTD.SummarizedDays.Values)
                 {
-                    if (((SummarizedDayV6)day).Suspect)
+                    if (day.Suspect)
                     {
-                        if (suspectTherapyData.SuspectDays.Contains(((SummarizedDayV6)day).Day) == false)
+                        if (suspectTherapyData.SuspectDays.Contains(day.Day) == false)
                         {
-                            suspectTherapyData.SuspectDays.Add(((SummarizedDayV6)day).Day);
+                            suspectTherapyData.SuspectDays.Add(day.Day);
                         }
                     }
                 }
                 
-                foreach (SummarizedSession session in ((PatientSummarizedTherapyDataV4)pstdWrapper.PSTD).SummarizedSessions.Values)
+                foreach (SummarizedSession session in pstdWrapper.PSTD.SummarizedSessions.Values)
                 {
-                    if (((SummarizedSessionV4)session).Suspect)
+                    if (session.Suspect)
                     {
-                        if (((List<SessionInfo>)suspectTherapyData.SuspectSessions).Exists(t => ((SessionInfoV6)t).StartTime == ((SessionInfoV6)((SummarizedSessionV4)session).Information).StartTime 
-                            && ((SessionInfoV6)t).SessionID == ((SessionInfoV6)((SummarizedSessionV4)session).Information).SessionID) == false)
+                        if (((List<SessionInfo>)suspectTherapyData.SuspectSessions).Exists(t => t.StartTime == session.Information.StartTime 
+                            && t.SessionID == session.Information.SessionID) == false)
                         {
-                            suspectTherapyData.SuspectSessions.Add(((SummarizedSessionV4)session).Information);
+                            suspectTherapyData.SuspectSessions.Add(session.Information);
                         }
                     }
                 }
@@ -144,9 +141,9 @@ namespace Zentevik.Obtedex.TherapySummarization.PTD
             {
                 foreach (PSTDWrapper pstdWrapper in _pstds)
                 {
-                    IList<SummarizedSession> storedSummarizedSessions = ((PatientSummarizedTherapyDataV4)pstdWrapper.PSTD).SummarizedSessions.Values;
-                    foundSession = storedSummarizedSessions.FirstOrDefault(summerizedSession => ((SessionInfoV6)(((SummarizedSessionV4)summerizedSession).Information)).SessionID == ((SessionInfoV6)sessionInfo).SessionID
-                        && (((SessionInfoV6)(((SummarizedSessionV4)summerizedSession).Information)).StartTime) == ((SessionInfoV6)sessionInfo).StartTime);
+                    IList<SummarizedSession> storedSummarizedSessions = pstdWrapper.PSTD.SummarizedSessions.Values;
+                    foundSession = storedSummarizedSessions.FirstOrDefault(summerizedSession => summerizedSession.Information.SessionID == sessionInfo.SessionID
+                        && summerizedSession.Information.StartTime == sessionInfo.StartTime);
 
                     if (foundSession != null)
                     {
@@ -166,119 +163,119 @@ namespace Zentevik.Obtedex.TherapySummarization.PTD
         /// <param name="existingSession"> The session which information will be merged with the newSession object.  If there is a conflict, the session with suspect being true will win. </param>
         private static void MergeSessions(SummarizedSession newSession, SummarizedSession existingSession)
         {
-            if (((SummarizedSessionV4)newSession).Suspect || ((SummarizedSessionV4)existingSession).Suspect)
+            if (newSession.Suspect || existingSession.Suspect)
             {
-                ((SummarizedSessionV4)existingSession).Suspect = true;
+                existingSession.Suspect = true;
                 return;
             }
             
-            foreach (var newSetting in ((SummarizedSessionV4)newSession).SessionSettings)
+            foreach (var newSetting in newSession.SessionSettings)
             {
-                if (((SummarizedSessionV4)existingSession).SessionSettings.ContainsKey(newSetting.Key) == false)
+                if (existingSession.SessionSettings.ContainsKey(newSetting.Key) == false)
                 {
-                    ((SummarizedSessionV4)existingSession).SessionSettings.Add(newSetting.Key, newSetting.Value);
+                    existingSession.SessionSettings.Add(newSetting.Key, newSetting.Value);
                 }
             }
 
-            foreach(var relativeTimeData in ((SummarizedSessionV4)newSession).SessionEvents)
+            foreach(var relativeTimeData in newSession.SessionEvents)
             {
-                if (((SummarizedSessionV4)existingSession).SessionEvents.ContainsKey(relativeTimeData.Key))
+                if (existingSession.SessionEvents.ContainsKey(relativeTimeData.Key))
                 {
                     foreach (var relativeTimeEvent in relativeTimeData.Value)
                     {
-                        if (((SummarizedSessionV4)existingSession).SessionEvents[relativeTimeData.Key].Exists(r => ((RelativeTimeDataV3)r).RelativeTime == ((RelativeTimeDataV3)relativeTimeEvent).RelativeTime) == false)
+                        if (existingSession.SessionEvents[relativeTimeData.Key].Exists(r => r.RelativeTime == relativeTimeEvent.RelativeTime) == false)
                         {
-                            ((SummarizedSessionV4)existingSession).SessionEvents[relativeTimeData.Key].Add(relativeTimeEvent);
+                            existingSession.SessionEvents[relativeTimeData.Key].Add(relativeTimeEvent);
                         }
                     }
                 }
                 else
                 {
-                    ((SummarizedSessionV4)existingSession).SessionEvents.Add(relativeTimeData.Key, relativeTimeData.Value);
+                    existingSession.SessionEvents.Add(relativeTimeData.Key, relativeTimeData.Value);
                 }
             }
 
-            foreach (var sessionStat in ((SummarizedSessionV4)newSession).SessionStatistics)
+            foreach (var sessionStat in newSession.SessionStatistics)
             {
-                if (((SummarizedSessionV4)existingSession).SessionStatistics.ContainsKey(sessionStat.Key) == false)
+                if (existingSession.SessionStatistics.ContainsKey(sessionStat.Key) == false)
                 {
-                    ((SummarizedSessionV4)existingSession).SessionStatistics.Add(sessionStat.Key, sessionStat.Value);
+                    existingSession.SessionStatistics.Add(sessionStat.Key, sessionStat.Value);
                 }
             }
 
-            foreach (var histEvent in ((SummarizedSessionV4)newSession).EventsAtPressureHistogram)
+            foreach (var histEvent in newSession.EventsAtPressureHistogram)
             {
-                if (((SummarizedSessionV4)existingSession).EventsAtPressureHistogram.ContainsKey(histEvent.Key))
+                if (existingSession.EventsAtPressureHistogram.ContainsKey(histEvent.Key))
                 {
                     foreach (var histData in histEvent.Value)
                     {
-                        if (((SummarizedSessionV4)existingSession).EventsAtPressureHistogram[histEvent.Key].ContainsKey(histData.Key) == false)
+                        if (existingSession.EventsAtPressureHistogram[histEvent.Key].ContainsKey(histData.Key) == false)
                         {
-                            ((SummarizedSessionV4)existingSession).EventsAtPressureHistogram[histEvent.Key].Add(histData.Key, histData.Value);
+                            existingSession.EventsAtPressureHistogram[histEvent.Key].Add(histData.Key, histData.Value);
                         }
                     }
                 }
                 else
                 {
-                    ((SummarizedSessionV4)existingSession).EventsAtPressureHistogram.Add(histEvent.Key, histEvent.Value);
+                    existingSession.EventsAtPressureHistogram.Add(histEvent.Key, histEvent.Value);
                 }
             }
 
-            foreach (var histOxymetryEvent in ((SummarizedSessionV4)newSession).EventsAtOximetryLevelHistogram)
+            foreach (var histOxymetryEvent in newSession.EventsAtOximetryLevelHistogram)
             {
-                if (((SummarizedSessionV4)existingSession).EventsAtOximetryLevelHistogram.ContainsKey(histOxymetryEvent.Key))
+                if (existingSession.EventsAtOximetryLevelHistogram.ContainsKey(histOxymetryEvent.Key))
                 {
                     foreach (var oxiMetryData in histOxymetryEvent.Value)
                     {
-                        if (((SummarizedSessionV4)existingSession).EventsAtOximetryLevelHistogram[histOxymetryEvent.Key].ContainsKey(oxiMetryData.Key) == false)
+                        if (existingSession.EventsAtOximetryLevelHistogram[histOxymetryEvent.Key].ContainsKey(oxiMetryData.Key) == false)
                         {
-                            ((SummarizedSessionV4)existingSession).EventsAtOximetryLevelHistogram[histOxymetryEvent.Key].Add(oxiMetryData.Key, oxiMetryData.Value);
+                            existingSession.EventsAtOximetryLevelHistogram[histOxymetryEvent.Key].Add(oxiMetryData.Key, oxiMetryData.Value);
                         }
                     }
                 }
                 else
                 {
-                    ((SummarizedSessionV4)existingSession).EventsAtOximetryLevelHistogram.Add(histOxymetryEvent.Key, histOxymetryEvent.Value);
+                    existingSession.EventsAtOximetryLevelHistogram.Add(histOxymetryEvent.Key, histOxymetryEvent.Value);
                 }
             }
 
-            foreach (var maxTiData in ((SummarizedSessionV4)newSession).MaxIpapPressurePeriodic)
+            foreach (var maxTiData in newSession.MaxIpapPressurePeriodic)
             {
-                if (((SummarizedSessionV4)existingSession).MaxIpapPressurePeriodic.Exists(m => ((RelativeTimePeriodicDataV3)m).RelativeTime == ((RelativeTimePeriodicDataV3)maxTiData).RelativeTime) == false)
+                if (existingSession.MaxIpapPressurePeriodic.Exists(m => m.RelativeTime == maxTiData.RelativeTime) == false)
                 {
-                    ((SummarizedSessionV4)existingSession).MaxIpapPressurePeriodic.Add(maxTiData);
+                    existingSession.MaxIpapPressurePeriodic.Add(maxTiData);
                 }
             }
 
-            foreach (var minTiData in ((SummarizedSessionV4)newSession).MinIpapPressurePeriodic)
+            foreach (var minTiData in newSession.MinIpapPressurePeriodic)
             {
-                if (((SummarizedSessionV4)existingSession).MinIpapPressurePeriodic.Exists(m => ((RelativeTimePeriodicDataV3)m).RelativeTime == ((RelativeTimePeriodicDataV3)minTiData).RelativeTime) == false)
+                if (existingSession.MinIpapPressurePeriodic.Exists(m => m.RelativeTime == minTiData.RelativeTime) == false)
                 {
-                    ((SummarizedSessionV4)existingSession).MinIpapPressurePeriodic.Add(minTiData);
+                    existingSession.MinIpapPressurePeriodic.Add(minTiData);
                 }
             }
 
-            foreach (var channelType in ((SessionInfoV6)((SummarizedSessionV4)newSession).Information).ChannelTypes)
+            foreach (var channelType in newSession.Information.ChannelTypes)
             {
-                if (((SessionInfoV6)((SummarizedSessionV4)existingSession).Information).ChannelTypes.Contains(channelType) == false)
+                if (existingSession.Information.ChannelTypes.Contains(channelType) == false)
                 {
-                    ((SessionInfoV6)((SummarizedSessionV4)existingSession).Information).ChannelTypes.Add(channelType);
+                    existingSession.Information.ChannelTypes.Add(channelType);
                 }
             }
 
-            if (((SessionInfoV6)((SummarizedSessionV4)existingSession).Information).Prescription.Count == 0 &&
-                ((SessionInfoV6)((SummarizedSessionV4)newSession).Information).Prescription.Count > 0)
+            if (existingSession.Information.Prescription.Count == 0 &&
+                newSession.Information.Prescription.Count > 0)
             {
-                ((SessionInfoV6)((SummarizedSessionV4)existingSession).Information).Prescription = ((SessionInfoV6)((SummarizedSessionV4)newSession).Information).Prescription;
+                existingSession.Information.Prescription = newSession.Information.Prescription;
             }
 
-            ((SessionInfoV6)((SummarizedSessionV4)existingSession).Information).HasDetailData |= ((SessionInfoV6)((SummarizedSessionV4)newSession).Information).HasDetailData;
-            ((SessionInfoV6)((SummarizedSessionV4)existingSession).Information).HasWaveForm |= ((SessionInfoV6)((SummarizedSessionV4)newSession).Information).HasWaveForm;
+            existingSession.Information.HasDetailData |= newSession.Information.HasDetailData;
+            existingSession.Information.HasWaveForm |= newSession.Information.HasWaveForm;
 
-            if (((SessionInfoV6)((SummarizedSessionV4)existingSession).Information).Transport == TransportTypes.PAPII && ((SessionInfoV6)((SummarizedSessionV4)newSession).Information).Transport == TransportTypes.ModeA ||
-                ((SessionInfoV6)((SummarizedSessionV4)existingSession).Information).Transport == TransportTypes.ModeA && ((SessionInfoV6)((SummarizedSessionV4)newSession).Information).Transport == TransportTypes.PAPII)
+            if (existingSession.Information.Transport == TransportTypes.PAPII && newSession.Information.Transport == TransportTypes.ModeA ||
+                existingSession.Information.Transport == TransportTypes.ModeA && newSession.Information.Transport == TransportTypes.PAPII)
             {
-                ((SessionInfoV6)((SummarizedSessionV4)existingSession).Information).Transport = TransportTypes.Banjo;
+                existingSession.Information.Transport = TransportTypes.Banjo;
             }
         }
 
@@ -286,9 +283,9 @@ namespace Zentevik.Obtedex.TherapySummarization.PTD
         {
             bool isSuspect = false;
             
-            foreach (SummarizedDay day in ((PatientSummarizedTherapyDataV4)newPSTD).SummarizedDays.Values)
+            foreach (SummarizedDay day in newPSTD.SummarizedDays.Values)
             {
-                if (((SummarizedDayV6)day).Suspect)
+                if (day.Suspect)
                 {
                     isSuspect = true;
                     break;
@@ -297,14 +294,14 @@ namespace Zentevik.Obtedex.TherapySummarization.PTD
 
             if (isSuspect)
             {
-                foreach (SummarizedDay newDay in ((PatientSummarizedTherapyDataV4)newPSTD).SummarizedDays.Values)
+                foreach (SummarizedDay newDay in newPSTD.SummarizedDays.Values)
                 {
-                    ((SummarizedDayV6)newDay).Suspect = true;
+                    newDay.Suspect = true;
                 }
 
-                foreach (SummarizedSession session in ((PatientSummarizedTherapyDataV4)newPSTD).SummarizedSessions.Values)
+                foreach (SummarizedSession session in newPSTD.SummarizedSessions.Values)
                 {
-                    ((SummarizedSessionV4)session).Suspect = true;
+                    session.Suspect = true;
                 }
             }
           
@@ -312,11 +309,11 @@ namespace Zentevik.Obtedex.TherapySummarization.PTD
             {
                 IList<PatientSummarizedTherapyData> suspectedDays = new List<PatientSummarizedTherapyData>();
 
-                foreach(DateTime day in ((PatientSummarizedTherapyDataV4)newPSTD).SummarizedDays.Keys)
+                foreach(DateTime day in newPSTD.SummarizedDays.Keys)
                 {
                     foreach (PSTDWrapper pstdWrapper in _pstds)
                     {
-                        if (((PatientSummarizedTherapyDataV4)pstdWrapper.PSTD).SummarizedDays.ContainsKey(day))
+                        if (pstdWrapper.PSTD.SummarizedDays.ContainsKey(day))
                         {
                             suspectedDays.Add(pstdWrapper.PSTD);
                         }
@@ -324,23 +321,23 @@ namespace Zentevik.Obtedex.TherapySummarization.PTD
                 }
                 foreach(PatientSummarizedTherapyData pstdData in suspectedDays)
                 {
-                    foreach (SummarizedDay pstdSummDay in ((PatientSummarizedTherapyDataV4)pstdData).SummarizedDays.Values)
+                    foreach (SummarizedDay pstdSummDay in pstdData.SummarizedDays.Values)
                     {
-                        ((SummarizedDayV6)pstdSummDay).Suspect = true;
+                        pstdSummDay.Suspect = true;
                         SummarizedDay fPSTDDAY;
-                        if (((PatientSummarizedTherapyDataV4)FinalPSTD).SummarizedDays.TryGetValue(((SummarizedDayV6)pstdSummDay).Day, out fPSTDDAY))
+                        if (FinalPSTD.SummarizedDays.TryGetValue(pstdSummDay.Day, out fPSTDDAY))
                         {
-                            ((SummarizedDayV6)fPSTDDAY).Suspect = true;
+                            fPSTDDAY.Suspect = true;
                         }
                     }
 
-                    foreach (SummarizedSession pstdSummSess in ((PatientSummarizedTherapyDataV4)pstdData).SummarizedSessions.Values)
+                    foreach (SummarizedSession pstdSummSess in pstdData.SummarizedSessions.Values)
                     {
-                        ((SummarizedSessionV4)pstdSummSess).Suspect = true;
+                        pstdSummSess.Suspect = true;
                         SummarizedSession fPSTDSess;
-                        if (((PatientSummarizedTherapyDataV4)FinalPSTD).SummarizedSessions.TryGetValue(((SessionInfoV6)((SummarizedSessionV4)pstdSummSess).Information).StartTime, out fPSTDSess))
+                        if (FinalPSTD.SummarizedSessions.TryGetValue(pstdSummSess.Information.StartTime, out fPSTDSess))
                         {
-                            ((SummarizedSessionV4)fPSTDSess).Suspect = true;
+                            fPSTDSess.Suspect = true;
                         }
                     }
                 }
@@ -357,70 +354,70 @@ namespace Zentevik.Obtedex.TherapySummarization.PTD
         {
             SummarizedSession storedSession;
 
-            foreach (SummarizedSession newSession in ((PatientSummarizedTherapyDataV4)newPSTD).SummarizedSessions.Values)
+            foreach (SummarizedSession newSession in newPSTD.SummarizedSessions.Values)
             {
-                if (((PatientSummarizedTherapyDataV4)FinalPSTD).SummarizedSessions.TryGetValue(((SessionInfoV6)(((SummarizedSessionV4)newSession).Information)).StartTime, out storedSession))
+                if (FinalPSTD.SummarizedSessions.TryGetValue(newSession.Information.StartTime, out storedSession))
                 {
                     MergeSessions(newSession, storedSession);
                 }
                 else
                 {
-                    ((PatientSummarizedTherapyDataV4)FinalPSTD).SummarizedSessions.Add(((SessionInfoV6)(((SummarizedSessionV4)newSession).Information)).StartTime, newSession);
+                    FinalPSTD.SummarizedSessions.Add(newSession.Information.StartTime, newSession);
 
                     IList<SummarizedSession> duplicateCandidates = GetDuplicateCandidateSessions(
-                        new List<SessionInfo> { ((SummarizedSessionV4)newSession).Information });
+                        new List<SessionInfo> { newSession.Information });
 
                     foreach (SummarizedSession candidate in duplicateCandidates)
                     {
-                        if (((PatientSummarizedTherapyDataV4)FinalPSTD).SummarizedSessions.ContainsKey(((SessionInfoV6)((SummarizedSessionV4)candidate).Information).StartTime))
+                        if (FinalPSTD.SummarizedSessions.ContainsKey(candidate.Information.StartTime))
                         {
                             MergeSessions(candidate, newSession);
                         }
                         else
                         {
-                            ((PatientSummarizedTherapyDataV4)FinalPSTD).SummarizedSessions.Add(((SessionInfoV6)((SummarizedSessionV4)candidate).Information).StartTime, candidate);
+                            FinalPSTD.SummarizedSessions.Add(candidate.Information.StartTime, candidate);
                         }
                     }
                 }
             }
 
-            foreach (SummarizedDay newDay in ((PatientSummarizedTherapyDataV4)newPSTD).SummarizedDays.Values)
+            foreach (SummarizedDay newDay in newPSTD.SummarizedDays.Values)
             {
-                if (((PatientSummarizedTherapyDataV4)FinalPSTD).SummarizedDays.ContainsKey(((SummarizedDayV6)newDay).Day))
+                if (FinalPSTD.SummarizedDays.ContainsKey(newDay.Day))
                 {
-                    ((PatientSummarizedTherapyDataV4)FinalPSTD).SummarizedDays[((SummarizedDayV6)newDay).Day] = ProcessDayMerging(
-                        ((PatientSummarizedTherapyDataV4)FinalPSTD).SummarizedDays[((SummarizedDayV6)newDay).Day], newDay, ((PatientSummarizedTherapyDataV4)newPSTD).SummarizedSessions);
+                    FinalPSTD.SummarizedDays[newDay.Day] = ProcessDayMerging(
+                        FinalPSTD.SummarizedDays[newDay.Day], newDay, newPSTD.SummarizedSessions);
                 }
                 else
                 {
-                    IList<SummarizedDay> duplicateCandidates = GetDayStorageDuplicateCandidates(((SummarizedDayV6)newDay).Day);
+                    IList<SummarizedDay> duplicateCandidates = GetDayStorageDuplicateCandidates(newDay.Day);
                     if (duplicateCandidates.Count > 0)
                     {
                         SummarizedDay mergedDay = newDay;
 
                         foreach (SummarizedDay candidateDay in duplicateCandidates)
                         {
-                            IList<SummarizedSession> relatedSessions = GetDuplicateCandidateSessions(((SummarizedDayV6)candidateDay).IntersectingSessions.Select(t => ((DaySessionInfoV3)t.Value).SessionInfo).Distinct());
+                            IList<SummarizedSession> relatedSessions = GetDuplicateCandidateSessions(candidateDay.IntersectingSessions.Select(t => t.Value.SessionInfo).Distinct());
                             foreach (SummarizedSession relatedSession in relatedSessions)
                             {
-                                if (((PatientSummarizedTherapyDataV4)FinalPSTD).SummarizedSessions.ContainsKey(((SessionInfoV6)(((SummarizedSessionV4)relatedSession).Information)).StartTime))
+                                if (FinalPSTD.SummarizedSessions.ContainsKey(relatedSession.Information.StartTime))
                                 {
-                                    SummarizedSession storedSess = ((PatientSummarizedTherapyDataV4)FinalPSTD).SummarizedSessions[((SessionInfoV6)(((SummarizedSessionV4)relatedSession).Information)).StartTime];
+                                    SummarizedSession storedSess = FinalPSTD.SummarizedSessions[relatedSession.Information.StartTime];
                                     MergeSessions(relatedSession, storedSess);
                                 }
                                 else
                                 {
-                                    ((PatientSummarizedTherapyDataV4)FinalPSTD).SummarizedSessions.Add(((SessionInfoV6)(((SummarizedSessionV4)relatedSession).Information)).StartTime, relatedSession);
+                                    FinalPSTD.SummarizedSessions.Add(relatedSession.Information.StartTime, relatedSession);
                                 }
                             }
-                            mergedDay = ProcessDayMerging(mergedDay, candidateDay, ((PatientSummarizedTherapyDataV4)FinalPSTD).SummarizedSessions);
+                            mergedDay = ProcessDayMerging(mergedDay, candidateDay, FinalPSTD.SummarizedSessions);
                         }
 
-                        ((PatientSummarizedTherapyDataV4)FinalPSTD).SummarizedDays.Add(((SummarizedDayV6)mergedDay).Day, mergedDay);
+                        FinalPSTD.SummarizedDays.Add(mergedDay.Day, mergedDay);
                     }
                     else
                     {
-                        ((PatientSummarizedTherapyDataV4)FinalPSTD).SummarizedDays.Add(((SummarizedDayV6)newDay).Day, newDay);
+                        FinalPSTD.SummarizedDays.Add(newDay.Day, newDay);
                     }
                 }
             }
@@ -437,12 +434,12 @@ namespace Zentevik.Obtedex.TherapySummarization.PTD
             IList<SummarizedDay> foundDays = new List<SummarizedDay>();
             foreach (PSTDWrapper pstdWrapper in _pstds)
             {
-                if (((PatientSummarizedTherapyDataV4)pstdWrapper.PSTD).SummaryStartDay <= possibleDuplicateDay &&
-                    ((PatientSummarizedTherapyDataV4)pstdWrapper.PSTD).SummaryEndDay >= possibleDuplicateDay &&
+                if (pstdWrapper.PSTD.SummaryStartDay <= possibleDuplicateDay &&
+                    pstdWrapper.PSTD.SummaryEndDay >= possibleDuplicateDay &&
                     pstdWrapper.ExistingPSTD == true &&
-                    ((PatientSummarizedTherapyDataV4)pstdWrapper.PSTD).SummarizedDays.ContainsKey(possibleDuplicateDay))
+                    pstdWrapper.PSTD.SummarizedDays.ContainsKey(possibleDuplicateDay))
                 {
-                    foundDays.Add(((PatientSummarizedTherapyDataV4)pstdWrapper.PSTD).SummarizedDays[possibleDuplicateDay]);
+                    foundDays.Add(pstdWrapper.PSTD.SummarizedDays[possibleDuplicateDay]);
                 }
             }
             return foundDays;
@@ -458,34 +455,34 @@ namespace Zentevik.Obtedex.TherapySummarization.PTD
         /// <param name="newSessions"> The new sessions corresponded to the SummarizedDay which is used to process the calculations on the day. </param>
         private SummarizedDay ProcessDayMerging(SummarizedDay storedDay, SummarizedDay newDay, SortedList<DateTime, SummarizedSession> newSessions)
         {
-            if (((SummarizedDayV6)storedDay).Suspect || ((SummarizedDayV6)newDay).Suspect)
+            if (storedDay.Suspect || newDay.Suspect)
             {
-                ((SummarizedDayV6)storedDay).Suspect = true;
+                storedDay.Suspect = true;
                 return storedDay;
             }
 
             SortedList<DateTime, DaySessionInfo> splitDaysIntersectingSInfos = new SortedList<DateTime, DaySessionInfo>();
             SortedList<string, DaySessionInfo> uniqueDaysIntersectingSInfos = new SortedList<string, DaySessionInfo>();
             IList<SummarizedSession> splitDaysIntersectingSS = new List<SummarizedSession>();
-            foreach (DaySessionInfo dSessInfo in ((SummarizedDayV6)newDay).IntersectingSessions.Values)
+            foreach (DaySessionInfo dSessInfo in newDay.IntersectingSessions.Values)
             {
-                splitDaysIntersectingSInfos.Add(((DaySessionInfoV3)dSessInfo).DayRelativeStartTime, dSessInfo);
+                splitDaysIntersectingSInfos.Add(dSessInfo.DayRelativeStartTime, dSessInfo);
 
-                string sessionID = ((SessionInfoV6)((DaySessionInfoV3)dSessInfo).SessionInfo).SessionID + ((SessionInfoV6)((DaySessionInfoV3)dSessInfo).SessionInfo).DeviceSerialNumber;
+                string sessionID = dSessInfo.SessionInfo.SessionID + dSessInfo.SessionInfo.DeviceSerialNumber;
                 sessionID = sessionID.Trim();
                 uniqueDaysIntersectingSInfos.Add(sessionID, dSessInfo);
-                SummarizedSession actualNewSession = newSessions[((SessionInfoV6)((DaySessionInfoV3)dSessInfo).SessionInfo).StartTime];
+                SummarizedSession actualNewSession = newSessions[dSessInfo.SessionInfo.StartTime];
                 splitDaysIntersectingSS.Add(actualNewSession);
             }
 
             SortedList<DateTime, DaySessionInfo> newIntersectingSessionInfo = new SortedList<DateTime, DaySessionInfo>();
-            foreach (DaySessionInfo dSessInfo in ((SummarizedDayV6)storedDay).IntersectingSessions.Values)
+            foreach (DaySessionInfo dSessInfo in storedDay.IntersectingSessions.Values)
             {
-                if (splitDaysIntersectingSInfos.ContainsKey(((DaySessionInfoV3)dSessInfo).DayRelativeStartTime) == false)
+                if (splitDaysIntersectingSInfos.ContainsKey(dSessInfo.DayRelativeStartTime) == false)
                 {
-                    newIntersectingSessionInfo.Add(((DaySessionInfoV3)dSessInfo).DayRelativeStartTime, dSessInfo);
+                    newIntersectingSessionInfo.Add(dSessInfo.DayRelativeStartTime, dSessInfo);
                 }
-                string sessionID = (((SessionInfoV6)((DaySessionInfoV3)dSessInfo).SessionInfo).SessionID.ToString() + ((SessionInfoV6)((DaySessionInfoV3)dSessInfo).SessionInfo).DeviceSerialNumber).Trim();
+                string sessionID = (dSessInfo.SessionInfo.SessionID.ToString() + dSessInfo.SessionInfo.DeviceSerialNumber).Trim();
                 if (uniqueDaysIntersectingSInfos.ContainsKey(sessionID) == false)
                 {
                     uniqueDaysIntersectingSInfos.Add(sessionID, dSessInfo);
@@ -498,24 +495,24 @@ namespace Zentevik.Obtedex.TherapySummarization.PTD
 
             if (newIntersectingSessionInfo != null)
             {
-                IList<SummarizedSession> candidateSessions = GetDuplicateCandidateSessions(newIntersectingSessionInfo.Values.Select(session => ((DaySessionInfoV3)session).SessionInfo));
+                IList<SummarizedSession> candidateSessions = GetDuplicateCandidateSessions(newIntersectingSessionInfo.Values.Select(session => session.SessionInfo));
                 foreach (SummarizedSession matchSess in candidateSessions)
                 {
-                    DateTime sessionStartTime = ((SessionInfoV6)((SummarizedSessionV4)matchSess).Information).StartTime;
-                    if (sessionStartTime.Date != ((SummarizedDayV6)newDay).Day.Date &&
-                        ((SessionInfoV6)((SummarizedSessionV4)matchSess).Information).EndTime.Date != ((SummarizedDayV6)newDay).Day.Date)
+                    DateTime sessionStartTime = matchSess.Information.StartTime;
+                    if (sessionStartTime.Date != newDay.Day.Date &&
+                        matchSess.Information.EndTime.Date != newDay.Day.Date)
                     {
                         continue;
                     }
-                    if (splitDaysIntersectingSS.Any(s => ((SessionInfoV6)((SummarizedSessionV4)s).Information).SessionID == ((SessionInfoV6)((SummarizedSessionV4)matchSess).Information).SessionID
-                        && ((SessionInfoV6)((SummarizedSessionV4)s).Information).StartTime == sessionStartTime) == false)
+                    if (splitDaysIntersectingSS.Any(s => s.Information.SessionID == matchSess.Information.SessionID
+                        && s.Information.StartTime == sessionStartTime) == false)
                     {
                         splitDaysIntersectingSS.Add(matchSess);
                     }
                 }
             }
 
-            SummarizedDay mergedDay = new SummarizedDay(((SummarizedDayV6)newDay).Day, ((SummarizedDayV6)newDay).SleepZoneOffset, ((SummarizedDayV6)newDay).TimeZoneOffset);
+            SummarizedDay mergedDay = new SummarizedDay(newDay.Day, newDay.SleepZoneOffset, newDay.TimeZoneOffset);
 
             MergeDays(storedDay, newDay, uniqueDaysIntersectingSInfos, splitDaysIntersectingSS, ref mergedDay);
 
@@ -535,31 +532,31 @@ namespace Zentevik.Obtedex.TherapySummarization.PTD
             DayOximetryHistogramCalculations dayOxymetryHistCalcs = new DayOximetryHistogramCalculations();
             foreach (SummarizedSession session in splitDaysIntersectingSS)
             {
-                string sessionID = (((SessionInfoV6)((SummarizedSessionV4)session).Information).SessionID.ToString() + ((SessionInfoV6)((SummarizedSessionV4)session).Information).DeviceSerialNumber).Trim();
+                string sessionID = (session.Information.SessionID.ToString() + session.Information.DeviceSerialNumber).Trim();
                 if (splitDaysIntersectingSInfos.ContainsKey(sessionID))
                 {
                     DaySessionInfo daySInfo = splitDaysIntersectingSInfos[sessionID];
 
-                    SessionInfo sInfo = new SessionInfo(((SessionInfoV6)((DaySessionInfoV3)daySInfo).SessionInfo).Transport,
-                        ((SessionInfoV6)((DaySessionInfoV3)daySInfo).SessionInfo).TherapyMode, ((SessionInfoV6)((DaySessionInfoV3)daySInfo).SessionInfo).DataSource,
-                        ((SessionInfoV6)((DaySessionInfoV3)daySInfo).SessionInfo).DeviceSerialNumber, ((SessionInfoV6)((DaySessionInfoV3)daySInfo).SessionInfo).StartTime,
-                        ((SessionInfoV6)((DaySessionInfoV3)daySInfo).SessionInfo).Duration, ((SessionInfoV6)((DaySessionInfoV3)daySInfo).SessionInfo).SessionID, ((SessionInfoV6)((DaySessionInfoV3)daySInfo).SessionInfo).HasDetailData,
-                        ((SessionInfoV6)((DaySessionInfoV3)daySInfo).SessionInfo).Prescription, ((SessionInfoV6)((DaySessionInfoV3)daySInfo).SessionInfo).DeviceModelNumber, ((SessionInfoV6)((DaySessionInfoV3)daySInfo).SessionInfo).ModeVariant);
+                    SessionInfo sInfo = new SessionInfo(daySInfo.SessionInfo.Transport,
+                        daySInfo.SessionInfo.TherapyMode, daySInfo.SessionInfo.DataSource,
+                        daySInfo.SessionInfo.DeviceSerialNumber, daySInfo.SessionInfo.StartTime,
+                        daySInfo.SessionInfo.Duration, daySInfo.SessionInfo.SessionID, daySInfo.SessionInfo.HasDetailData,
+                        daySInfo.SessionInfo.Prescription, daySInfo.SessionInfo.DeviceModelNumber, daySInfo.SessionInfo.ModeVariant);
 
-                    ((SessionInfoV6)sInfo).HasDetailData = ((SessionInfoV6)((DaySessionInfoV3)daySInfo).SessionInfo).HasDetailData;
-                    ((SessionInfoV6)sInfo).HasWaveForm = ((SessionInfoV6)((DaySessionInfoV3)daySInfo).SessionInfo).HasWaveForm;
-                    ((SessionInfoV6)sInfo).ChannelTypes = ((SessionInfoV6)((DaySessionInfoV3)daySInfo).SessionInfo).ChannelTypes;
+                    sInfo.HasDetailData = daySInfo.SessionInfo.HasDetailData;
+                    sInfo.HasWaveForm = daySInfo.SessionInfo.HasWaveForm;
+                    sInfo.ChannelTypes = daySInfo.SessionInfo.ChannelTypes;
 
-                    DaySessionInfo daySessionInfo = new DaySessionInfo(((DaySessionInfoV3)daySInfo).SessionConnectDurationInDay,
-                        ((DaySessionInfoV3)daySInfo).SessionDurationInDay, sInfo, ((DaySessionInfoV3)daySInfo).DayRelativeStartTime, ((DaySessionInfoV3)daySInfo).TotalConnect);
+                    DaySessionInfo daySessionInfo = new DaySessionInfo(daySInfo.SessionConnectDurationInDay,
+                        daySInfo.SessionDurationInDay, sInfo, daySInfo.DayRelativeStartTime, daySInfo.TotalConnect);
 
-                    if (((SummarizedDayV6)mergedDay).IntersectingSessions.Keys.Contains(((DaySessionInfoV3)daySessionInfo).DayRelativeStartTime) == false)
+                    if (mergedDay.IntersectingSessions.Keys.Contains(daySessionInfo.DayRelativeStartTime) == false)
                     {
-                        ((SummarizedDayV6)mergedDay).IntersectingSessions.Add(((DaySessionInfoV3)daySessionInfo).DayRelativeStartTime, daySessionInfo);
+                        mergedDay.IntersectingSessions.Add(daySessionInfo.DayRelativeStartTime, daySessionInfo);
                     }
                     else
                     {
-                        ((SummarizedDayV6)mergedDay).IntersectingSessions[((DaySessionInfoV3)daySessionInfo).DayRelativeStartTime] = MergeDaySessionInfo(((SummarizedDayV6)mergedDay).IntersectingSessions[((DaySessionInfoV3)daySessionInfo).DayRelativeStartTime], daySessionInfo);
+                        mergedDay.IntersectingSessions[daySessionInfo.DayRelativeStartTime] = MergeDaySessionInfo(mergedDay.IntersectingSessions[daySessionInfo.DayRelativeStartTime], daySessionInfo);
                     }
 
                     daySummaryCalcs.AddSummarizedSessionForCalculation(session, daySessionInfo);
@@ -568,15 +565,15 @@ namespace Zentevik.Obtedex.TherapySummarization.PTD
                     
                     if (daySummaryCalcs.MaxAvgCpap >= 0)
                     {
-                        ((SummarizedDayV6)mergedDay).AddDayStatistic(Statistics.CPAPPressureMax, daySummaryCalcs.MaxAvgCpap);
+                        mergedDay.AddDayStatistic(Statistics.CPAPPressureMax, daySummaryCalcs.MaxAvgCpap);
                     }
                     if (daySummaryCalcs.LastFlexSetting >= 0)
                     {
-                        ((SummarizedDayV6)mergedDay).AddDaySetting(Settings.FlexSetting, daySummaryCalcs.LastFlexSetting);
+                        mergedDay.AddDaySetting(Settings.FlexSetting, daySummaryCalcs.LastFlexSetting);
                     }
                     if (daySummaryCalcs.LastHumidifierSetting >= 0)
                     {
-                        ((SummarizedDayV6)mergedDay).AddDaySetting(Settings.HumidifierSetting, daySummaryCalcs.LastHumidifierSetting);
+                        mergedDay.AddDaySetting(Settings.HumidifierSetting, daySummaryCalcs.LastHumidifierSetting);
                     }
                 }
             }
@@ -584,14 +581,14 @@ namespace Zentevik.Obtedex.TherapySummarization.PTD
             IntegrateSummaryCalculations(daySummaryCalcs, ref mergedDay);
             IntegrateOximetryHistogramCalculations(dayOxymetryHistCalcs, ref mergedDay);
             
-            ((SummarizedDayV6)mergedDay).ConnectTimePOU = CombineAbsoluteTimeDurationLists(((SummarizedDayV6)storedDay).ConnectTimePOU, ((SummarizedDayV6)newDay).ConnectTimePOU);
-            ((SummarizedDayV6)mergedDay).BlowerTimePOU = CombineAbsoluteTimeDurationLists(((SummarizedDayV6)storedDay).BlowerTimePOU, ((SummarizedDayV6)newDay).BlowerTimePOU);
+            mergedDay.ConnectTimePOU = CombineAbsoluteTimeDurationLists(storedDay.ConnectTimePOU, newDay.ConnectTimePOU);
+            mergedDay.BlowerTimePOU = CombineAbsoluteTimeDurationLists(storedDay.BlowerTimePOU, newDay.BlowerTimePOU);
             UpdateBlowerAddConnectTimes(ref mergedDay);
             
-            mergeDayEvents(((SummarizedDayV6)storedDay).DayEvents, ((SummarizedDayV6)newDay).DayEvents, ref mergedDay);
-            ((SummarizedDayV6)mergedDay).Suspect = ((SummarizedDayV6)newDay).Suspect || ((SummarizedDayV6)storedDay).Suspect;
-            ((SummarizedDayV6)mergedDay).InteractionID = ((SummarizedDayV6)newDay).InteractionID;
-            ((SummarizedDayV6)mergedDay).InteractionID = ((SummarizedDayV6)storedDay).InteractionID;
+            mergeDayEvents(storedDay.DayEvents, newDay.DayEvents, ref mergedDay);
+            mergedDay.Suspect = newDay.Suspect || storedDay.Suspect;
+            mergedDay.InteractionID = newDay.InteractionID;
+            mergedDay.InteractionID = storedDay.InteractionID;
         }
 
         /// <summary>
@@ -602,7 +599,7 @@ namespace Zentevik.Obtedex.TherapySummarization.PTD
         private static void IntegrateHistogramCalculations(DayHistogramCalculations histoCalcs, ref SummarizedDay mergedDay)
         {
             DayHistogramContainer dayHistos = histoCalcs.DayHistogramCountersAtPressure;
-            Dictionary<HistogramCounterAtMeasuredValue, SortedList<int, List<HistogramCounterAtPressureData>>> storedHistograms = ((SummarizedDayV6)mergedDay).DayHistograms;
+            Dictionary<HistogramCounterAtMeasuredValue, SortedList<int, List<HistogramCounterAtPressureData>>> storedHistograms = mergedDay.DayHistograms;
 
             storedHistograms.Add(HistogramCounterAtMeasuredValue.Apnea, dayHistos.apnea);
             storedHistograms.Add(HistogramCounterAtMeasuredValue.ClearAirwayApnea, dayHistos.clearAirwayApnea);
@@ -621,7 +618,7 @@ namespace Zentevik.Obtedex.TherapySummarization.PTD
         private static void IntegrateOximetryHistogramCalculations(DayOximetryHistogramCalculations oxymetryHistCalcs, ref SummarizedDay mergedDay)
         {
             DayOximetryHistogramContainer dayHistos = oxymetryHistCalcs.DayHistogramCountersAtO2SaturationLevel;
-            Dictionary<HistogramCounterAtMeasuredValue, SortedList<int, List<HistogramCountersAtOxygenSaturationData>>> storedHistograms = ((SummarizedDayV6)mergedDay).EventsAtOximetryLevelHistogram;
+            Dictionary<HistogramCounterAtMeasuredValue, SortedList<int, List<HistogramCountersAtOxygenSaturationData>>> storedHistograms = mergedDay.EventsAtOximetryLevelHistogram;
 
             storedHistograms.Add(HistogramCounterAtMeasuredValue.SecondsAtPressure, dayHistos.secondsAtO2SaturationLevel);
         }
@@ -630,7 +627,7 @@ namespace Zentevik.Obtedex.TherapySummarization.PTD
         {
             if (valPair.TotalDuration > TimeSpan.Zero)
             {
-                ((SummarizedDayV6)mergedDay).AddDaySetting(setting, valPair.CurrentValue);
+                mergedDay.AddDaySetting(setting, valPair.CurrentValue);
             }
         }
         
@@ -638,7 +635,7 @@ namespace Zentevik.Obtedex.TherapySummarization.PTD
         {
             if (valPair.TotalDuration > TimeSpan.Zero)
             {
-                ((SummarizedDayV6)mergedDay).AddDaySetting(setting, (float)(valPair.CurrentValue / valPair.TotalDuration.TotalSeconds));
+                mergedDay.AddDaySetting(setting, (float)(valPair.CurrentValue / valPair.TotalDuration.TotalSeconds));
             }
         }
 
@@ -646,7 +643,7 @@ namespace Zentevik.Obtedex.TherapySummarization.PTD
         {
             if (valPair.TotalDuration > TimeSpan.Zero)
             { 
-                ((SummarizedDayV6)mergedDay).AddDayStatistic(statistic, (float)(valPair.CurrentValue / valPair.TotalDuration.TotalSeconds));
+                mergedDay.AddDayStatistic(statistic, (float)(valPair.CurrentValue / valPair.TotalDuration.TotalSeconds));
             }
         }
         
@@ -654,7 +651,7 @@ namespace Zentevik.Obtedex.TherapySummarization.PTD
         {
             if (valPair.CurrentValue >= 0)
             {
-                ((SummarizedDayV6)mergedDay).AddDayStatistic(statistic, valPair.CurrentValue);
+                mergedDay.AddDayStatistic(statistic, valPair.CurrentValue);
             }
         }
 
@@ -662,7 +659,7 @@ namespace Zentevik.Obtedex.TherapySummarization.PTD
         {
             if (valPair.TotalDuration > TimeSpan.Zero)
             {
-                ((SummarizedDayV6)mergedDay).AddDayStatistic(statistic, valPair.CurrentValue);
+                mergedDay.AddDayStatistic(statistic, valPair.CurrentValue);
             }
         }
         
@@ -679,8 +676,8 @@ namespace Zentevik.Obtedex.TherapySummarization.PTD
 
             if (calcsValues.humidifierSetting.TotalDuration > TimeSpan.Zero)
             {
-                ((SummarizedDayV6)mergedDay).AddDayStatistic(Statistics.CirrusHumidifierDurationinSeconds, (float)calcsValues.humidifierSetting.TotalDuration.TotalSeconds);
-                ((SummarizedDayV6)mergedDay).AddDaySetting(Settings.CirrusHumidifierSetting, (float)(calcsValues.humidifierSetting.CurrentValue / calcsValues.humidifierSetting.TotalDuration.TotalSeconds));
+                mergedDay.AddDayStatistic(Statistics.CirrusHumidifierDurationinSeconds, (float)calcsValues.humidifierSetting.TotalDuration.TotalSeconds);
+                mergedDay.AddDaySetting(Settings.CirrusHumidifierSetting, (float)(calcsValues.humidifierSetting.CurrentValue / calcsValues.humidifierSetting.TotalDuration.TotalSeconds));
             }
 
             AddSettingAverageIfDurationGTZero(ref mergedDay, Settings.FlexSetting, calcsValues.flexSetting);
@@ -705,15 +702,15 @@ namespace Zentevik.Obtedex.TherapySummarization.PTD
             AddStatisticAverageIfDurationGTZero(ref mergedDay, Statistics.AHIHypopneaClearAirway, calcsValues.clearAirwayHypopneaIndex);
             AddStatisticAverageIfDurationGTZero(ref mergedDay, Statistics.AHIHypopneaObstructive, calcsValues.obstructedAirwayHypopneaIndex);
             AddStatisticAverageIfDurationGTZero(ref mergedDay, Statistics.AHILargeLeaks, calcsValues.largeLeakAHIndex);
-            float staticAHIHypopneaTotal = SummarizationCalculations.GetTotalHypopnea(((SummarizedDayV6)mergedDay).DayStatistics);
-            ((SummarizedDayV6)mergedDay).AddDayStatistic(Statistics.AHIHypopneaTotal, staticAHIHypopneaTotal);
+            float staticAHIHypopneaTotal = SummarizationCalculations.GetTotalHypopnea(mergedDay.DayStatistics);
+            mergedDay.AddDayStatistic(Statistics.AHIHypopneaTotal, staticAHIHypopneaTotal);
 
             AddStatisticAverageIfDurationGTZero(ref mergedDay, Statistics.AHINRAH, calcsValues.nrahIndex);
             AddStatisticAverageIfDurationGTZero(ref mergedDay, Statistics.AHIApnea, calcsValues.apneaIndex);
             AddStatisticAverageIfDurationGTZero(ref mergedDay, Statistics.AHIApneaClearAirway, calcsValues.clearAirwayApneaIndex);
             AddStatisticAverageIfDurationGTZero(ref mergedDay, Statistics.AHIApneaObstructive, calcsValues.obstructedAirwayApneaIndex);
-            float staticAHITotal = SummarizationCalculations.GetAHI(((SummarizedDayV6)mergedDay).DayStatistics);
-            ((SummarizedDayV6)mergedDay).AddDayStatistic(Statistics.AHITotal, staticAHITotal);
+            float staticAHITotal = SummarizationCalculations.GetAHI(mergedDay.DayStatistics);
+            mergedDay.AddDayStatistic(Statistics.AHITotal, staticAHITotal);
             AddStatisticAverageIfDurationGTZero(ref mergedDay, Statistics.FlowLimitationIndex, calcsValues.flowLimitationIndex);
             AddStatisticAverageIfDurationGTZero(ref mergedDay, Statistics.VibratorySnoreIndex, calcsValues.vibratorySnoreIndex);
 
@@ -724,13 +721,13 @@ namespace Zentevik.Obtedex.TherapySummarization.PTD
 
             if (calcsValues.secondsOfLargeLeak.TotalDuration > TimeSpan.Zero)
             {
-                ((SummarizedDayV6)mergedDay).AddDayStatistic(Statistics.AirLeaksSeconds, (float)calcsValues.secondsOfLargeLeak.CurrentValue);
+                mergedDay.AddDayStatistic(Statistics.AirLeaksSeconds, (float)calcsValues.secondsOfLargeLeak.CurrentValue);
                 if (calcsValues.secondsOfLargeLeak.TotalDuration.TotalSeconds > 0.0)
                 {
                     float maskFitPercentage = SummarizationCalculations.GetMaskFitPercentage(calcsValues.secondsOfLargeLeak.CurrentValue, (float)calcsValues.secondsOfLargeLeak.TotalDuration.TotalSeconds);
-                    ((SummarizedDayV6)mergedDay).AddDayStatistic(Statistics.MaskFitPercentage, maskFitPercentage);
+                    mergedDay.AddDayStatistic(Statistics.MaskFitPercentage, maskFitPercentage);
                     float largeLeakPercentage = SummarizationCalculations.GetLargeLeakPercentage(calcsValues.secondsOfLargeLeak.CurrentValue, (float)calcsValues.secondsOfLargeLeak.TotalDuration.TotalSeconds);
-                    ((SummarizedDayV6)mergedDay).AddDayStatistic(Statistics.LargeLeakPercentage, largeLeakPercentage);
+                    mergedDay.AddDayStatistic(Statistics.LargeLeakPercentage, largeLeakPercentage);
                 }
             }
             AddStatisticIfDurationGTZero(ref mergedDay, Statistics.VariableBreathingDurationinSeconds, calcsValues.secondsOfVariableBreathing);
@@ -780,13 +777,13 @@ namespace Zentevik.Obtedex.TherapySummarization.PTD
 
                     if (containsValidSettings)
                     {
-                        ((SummarizedDayV6)mergedDay).AddDayStatistic(Statistics.MaxIPAPMaxPressure, weightedValue / (float)ipapTotalTime.TotalSeconds);
+                        mergedDay.AddDayStatistic(Statistics.MaxIPAPMaxPressure, weightedValue / (float)ipapTotalTime.TotalSeconds);
                     }
                     else
                     {
                         float minIpap = default(float);
-                        ((SummarizedDayV6)mergedDay).GetSummarizedDaySetting(Settings.MinIPAPSetting, ref minIpap);
-                        ((SummarizedDayV6)mergedDay).AddDayStatistic(Statistics.MaxIPAPMaxPressure, minIpap);
+                        mergedDay.GetSummarizedDaySetting(Settings.MinIPAPSetting, ref minIpap);
+                        mergedDay.AddDayStatistic(Statistics.MaxIPAPMaxPressure, minIpap);
                     }
                 }
             }
@@ -822,70 +819,70 @@ namespace Zentevik.Obtedex.TherapySummarization.PTD
             {
                 float currentMinTitHr = default(float);
 
-                if (((SummarizedDayV6)mergedDay).GetSummarizedDayStatistic(Statistics.MinHeartRate, ref currentMinTitHr))
+                if (mergedDay.GetSummarizedDayStatistic(Statistics.MinHeartRate, ref currentMinTitHr))
                 {
                     if (currentMinTitHr == -1)
                     {
-                        ((SummarizedDayV6)mergedDay).AddDayStatistic(Statistics.MinHeartRate, calcsValues.minHeartRate.CurrentValue);
+                        mergedDay.AddDayStatistic(Statistics.MinHeartRate, calcsValues.minHeartRate.CurrentValue);
                     }
                     else if (calcsValues.minHeartRate.CurrentValue < currentMinTitHr)
                     {
-                        ((SummarizedDayV6)mergedDay).AddDayStatistic(Statistics.MinHeartRate, calcsValues.minHeartRate.CurrentValue);
+                        mergedDay.AddDayStatistic(Statistics.MinHeartRate, calcsValues.minHeartRate.CurrentValue);
                     }
                 }
                 else
                 {
-                    ((SummarizedDayV6)mergedDay).AddDayStatistic(Statistics.MinHeartRate, calcsValues.minHeartRate.CurrentValue);
+                    mergedDay.AddDayStatistic(Statistics.MinHeartRate, calcsValues.minHeartRate.CurrentValue);
                 }
             }
             if (calcsValues.maxHeartRate.CurrentValue > 0)
             {
                 float currentMaxTitHr = -1;
-                if (((SummarizedDayV6)mergedDay).GetSummarizedDayStatistic(Statistics.MaxHeartRate, ref currentMaxTitHr))
+                if (mergedDay.GetSummarizedDayStatistic(Statistics.MaxHeartRate, ref currentMaxTitHr))
                 {
                     if (calcsValues.maxHeartRate.CurrentValue > currentMaxTitHr)
                     {
-                        ((SummarizedDayV6)mergedDay).AddDayStatistic(Statistics.MaxHeartRate, calcsValues.maxHeartRate.CurrentValue);
+                        mergedDay.AddDayStatistic(Statistics.MaxHeartRate, calcsValues.maxHeartRate.CurrentValue);
                     }
                 }
                 else
                 {
-                    ((SummarizedDayV6)mergedDay).AddDayStatistic(Statistics.MaxHeartRate, calcsValues.maxHeartRate.CurrentValue);
+                    mergedDay.AddDayStatistic(Statistics.MaxHeartRate, calcsValues.maxHeartRate.CurrentValue);
                 }
             }
             AddStatisticAverageIfDurationGTZero(ref mergedDay, Statistics.AvgHeartRate, calcsValues.avgHeartRate);
             if (calcsValues.minO2Saturation.CurrentValue > 0)
             {
                 float currentMinTitMaxOx = -1;
-                if (((SummarizedDayV6)mergedDay).GetSummarizedDayStatistic(Statistics.MinO2Level, ref currentMinTitMaxOx))
+                if (mergedDay.GetSummarizedDayStatistic(Statistics.MinO2Level, ref currentMinTitMaxOx))
                 {
                     if (currentMinTitMaxOx == -1)
                     {
-                        ((SummarizedDayV6)mergedDay).AddDayStatistic(Statistics.MinO2Level, calcsValues.minO2Saturation.CurrentValue);
+                        mergedDay.AddDayStatistic(Statistics.MinO2Level, calcsValues.minO2Saturation.CurrentValue);
                     }
                     else if (calcsValues.minO2Saturation.CurrentValue < currentMinTitMaxOx)
                     {
-                        ((SummarizedDayV6)mergedDay).AddDayStatistic(Statistics.MinO2Level, calcsValues.minO2Saturation.CurrentValue);
+                        mergedDay.AddDayStatistic(Statistics.MinO2Level, calcsValues.minO2Saturation.CurrentValue);
                     }
                 }
                 else
                 {
-                    ((SummarizedDayV6)mergedDay).AddDayStatistic(Statistics.MinO2Level, calcsValues.minO2Saturation.CurrentValue);
+                    mergedDay.AddDayStatistic(Statistics.MinO2Level, calcsValues.minO2Saturation.CurrentValue);
                 }
             }
             if (calcsValues.maxO2Saturation.CurrentValue > 0)
             {
                 float currentMaxTiMaxOx = -1;
-                if (((SummarizedDayV6)mergedDay).GetSummarizedDayStatistic(Statistics.MaxO2Level, ref currentMaxTiMaxOx))
+                if (mergedDay.GetSummarizedDayStatistic(Statistics.MaxO2Level, ref currentMaxTiMaxOx))
                 {
                     if (calcsValues.maxO2Saturation.CurrentValue > currentMaxTiMaxOx)
                     {
-                        ((SummarizedDayV6)mergedDay).AddDayStatistic(Statistics.MaxO2Level, calcsValues.maxO2Saturation.CurrentValue);
+                        mergedDay.AddDayStatistic(Statistics.MaxO2Level, calcsValues.maxO2Saturation.CurrentValue);
                     }
                 }
                 else
                 {
-                    ((SummarizedDayV6)mergedDay).AddDayStatistic(Statistics.MaxO2Level, calcsValues.maxO2Saturation.CurrentValue);
+                    mergedDay.AddDayStatistic(Statistics.MaxO2Level, calcsValues.maxO2Saturation.CurrentValue);
                 }
             }
             AddStatisticAverageIfDurationGTZero(ref mergedDay, Statistics.AvgO2Level, calcsValues.avgO2Saturation);
@@ -898,7 +895,7 @@ namespace Zentevik.Obtedex.TherapySummarization.PTD
 
             if (calcsValues.secondsOfClassicHumidification.TotalDuration > TimeSpan.Zero)
             {
-                ((SummarizedDayV6)mergedDay).AddDayStatistic(Statistics.ClassicHumidificationDurationinSeconds, (float)calcsValues.secondsOfClassicHumidification.CurrentValue);
+                mergedDay.AddDayStatistic(Statistics.ClassicHumidificationDurationinSeconds, (float)calcsValues.secondsOfClassicHumidification.CurrentValue);
                 if (calcsValues.secondsOfClassicHumidification.CurrentValue > prevSeconds)
                 {
                     prevSeconds = calcsValues.secondsOfClassicHumidification.CurrentValue;
@@ -907,7 +904,7 @@ namespace Zentevik.Obtedex.TherapySummarization.PTD
             }
             if (calcsValues.secondsOfSystemOneHumidification.TotalDuration > TimeSpan.Zero)
             {
-                ((SummarizedDayV6)mergedDay).AddDayStatistic(Statistics.SmartHumidificationDurationinSeconds, (float)calcsValues.secondsOfSystemOneHumidification.CurrentValue);
+                mergedDay.AddDayStatistic(Statistics.SmartHumidificationDurationinSeconds, (float)calcsValues.secondsOfSystemOneHumidification.CurrentValue);
                 if (calcsValues.secondsOfSystemOneHumidification.CurrentValue > prevSeconds)
                 {
                     prevSeconds = calcsValues.secondsOfSystemOneHumidification.CurrentValue;
@@ -916,7 +913,7 @@ namespace Zentevik.Obtedex.TherapySummarization.PTD
             }
             if (calcsValues.secondsOfHeatedTubeHumidification.TotalDuration > TimeSpan.Zero)
             {
-                ((SummarizedDayV6)mergedDay).AddDayStatistic(Statistics.AutoHeatedTubingDurationinseconds, (float)calcsValues.secondsOfHeatedTubeHumidification.CurrentValue);
+                mergedDay.AddDayStatistic(Statistics.AutoHeatedTubingDurationinseconds, (float)calcsValues.secondsOfHeatedTubeHumidification.CurrentValue);
                 if (calcsValues.secondsOfHeatedTubeHumidification.CurrentValue > prevSeconds)
                 {
                     prevSeconds = calcsValues.secondsOfHeatedTubeHumidification.CurrentValue;
@@ -925,7 +922,7 @@ namespace Zentevik.Obtedex.TherapySummarization.PTD
             }
             if (calcsValues.secondsOfDisconnectedHumidification.TotalDuration > TimeSpan.Zero)
             {
-                ((SummarizedDayV6)mergedDay).AddDayStatistic(Statistics.DisconnectedHumidificationDurationinSeconds, (float)calcsValues.secondsOfDisconnectedHumidification.CurrentValue);
+                mergedDay.AddDayStatistic(Statistics.DisconnectedHumidificationDurationinSeconds, (float)calcsValues.secondsOfDisconnectedHumidification.CurrentValue);
                 if (calcsValues.secondsOfDisconnectedHumidification.CurrentValue > prevSeconds)
                 {
                     prevSeconds = calcsValues.secondsOfDisconnectedHumidification.CurrentValue;
@@ -934,7 +931,7 @@ namespace Zentevik.Obtedex.TherapySummarization.PTD
             }
             if (calcsValues.secondsOfErrorHumidifcation.TotalDuration > TimeSpan.Zero)
             {
-                ((SummarizedDayV6)mergedDay).AddDayStatistic(Statistics.SensorErrorHumidificationDurationinSeconds, (float)calcsValues.secondsOfErrorHumidifcation.CurrentValue);
+                mergedDay.AddDayStatistic(Statistics.SensorErrorHumidificationDurationinSeconds, (float)calcsValues.secondsOfErrorHumidifcation.CurrentValue);
                 if (calcsValues.secondsOfErrorHumidifcation.CurrentValue > prevSeconds)
                 {
                     prevSeconds = calcsValues.secondsOfErrorHumidifcation.CurrentValue;
@@ -943,7 +940,7 @@ namespace Zentevik.Obtedex.TherapySummarization.PTD
             }
             if (calcsValues.secondsOfPassoverHumidification.TotalDuration > TimeSpan.Zero)
             {
-                ((SummarizedDayV6)mergedDay).AddDayStatistic(Statistics.PassoverHumidificationDurationinSeconds, (float)calcsValues.secondsOfPassoverHumidification.CurrentValue);
+                mergedDay.AddDayStatistic(Statistics.PassoverHumidificationDurationinSeconds, (float)calcsValues.secondsOfPassoverHumidification.CurrentValue);
                 if (calcsValues.secondsOfPassoverHumidification.CurrentValue > prevSeconds)
                 {
                     prevSeconds = calcsValues.secondsOfPassoverHumidification.CurrentValue;
@@ -952,7 +949,7 @@ namespace Zentevik.Obtedex.TherapySummarization.PTD
             }
             if ((int)preferredMethod >= 0)
             {
-                ((SummarizedDayV6)mergedDay).AddDaySetting(Settings.HumidificationMethodSetting, (float)preferredMethod);
+                mergedDay.AddDaySetting(Settings.HumidificationMethodSetting, (float)preferredMethod);
             }
 
             AddSettingIfDurationGTZero(ref mergedDay, Settings.AutoCheckCapable, calcsValues.autoCheckStatsCapable);
@@ -993,7 +990,7 @@ namespace Zentevik.Obtedex.TherapySummarization.PTD
         /// <param name="mergedDay"> The day after all the work has been done and to be ready to return to the calling method. </param>
         private static void mergeDayEvents(Dictionary<SessionEvents, List<RelativeTimeData>> storedDayEvents, Dictionary<SessionEvents, List<RelativeTimeData>> newDayEvents, ref SummarizedDay mergedDay)
         {
-            Dictionary<SessionEvents, List<RelativeTimeData>> mergedEvents = ((SummarizedDayV6)mergedDay).DayEvents;
+            Dictionary<SessionEvents, List<RelativeTimeData>> mergedEvents = mergedDay.DayEvents;
 
             foreach (KeyValuePair<SessionEvents, List<RelativeTimeData>> storedDayEvent in storedDayEvents)
             {
@@ -1027,31 +1024,31 @@ namespace Zentevik.Obtedex.TherapySummarization.PTD
         /// <param name="secondinfo"> The second SessionInfo which should be equal in session ID, and device serial number. </param>
         private static DaySessionInfo MergeDaySessionInfo(DaySessionInfo firstInfo, DaySessionInfo secondinfo)
         {
-            if (((SessionInfoV6)((DaySessionInfoV3)firstInfo).SessionInfo).SessionID != ((SessionInfoV6)((DaySessionInfoV3)secondinfo).SessionInfo).SessionID ||
-                ((SessionInfoV6)((DaySessionInfoV3)firstInfo).SessionInfo).DeviceSerialNumber != ((SessionInfoV6)((DaySessionInfoV3)secondinfo).SessionInfo).DeviceSerialNumber)
+            if (firstInfo.SessionInfo.SessionID != secondinfo.SessionInfo.SessionID ||
+                firstInfo.SessionInfo.DeviceSerialNumber != secondinfo.SessionInfo.DeviceSerialNumber)
             {
                 throw new Exception("Error merging session information, since the session ID or device serial number do not match");
             }
-            SessionInfo mergedInfo = new SessionInfo(((SessionInfoV6)((DaySessionInfoV3)firstInfo).SessionInfo).Transport,
-                ((SessionInfoV6)((DaySessionInfoV3)firstInfo).SessionInfo).TherapyMode, ((SessionInfoV6)((DaySessionInfoV3)firstInfo).SessionInfo).DataSource,
-                ((SessionInfoV6)((DaySessionInfoV3)firstInfo).SessionInfo).DeviceSerialNumber, ((SessionInfoV6)((DaySessionInfoV3)firstInfo).SessionInfo).StartTime,
-                ((SessionInfoV6)((DaySessionInfoV3)firstInfo).SessionInfo).Duration, ((SessionInfoV6)((DaySessionInfoV3)firstInfo).SessionInfo).SessionID,
-                ((((SessionInfoV6)((DaySessionInfoV3)firstInfo).SessionInfo).HasDetailData) || (((SessionInfoV6)((DaySessionInfoV3)secondinfo).SessionInfo).HasDetailData)),
-                ((SessionInfoV6)((DaySessionInfoV3)firstInfo).SessionInfo).Prescription, ((SessionInfoV6)((DaySessionInfoV3)firstInfo).SessionInfo).DeviceModelNumber, 
-                ((SessionInfoV6)((DaySessionInfoV3)firstInfo).SessionInfo).ModeVariant);
+            SessionInfo mergedInfo = new SessionInfo(firstInfo.SessionInfo.Transport,
+                firstInfo.SessionInfo.TherapyMode, firstInfo.SessionInfo.DataSource,
+                firstInfo.SessionInfo.DeviceSerialNumber, firstInfo.SessionInfo.StartTime,
+                firstInfo.SessionInfo.Duration, firstInfo.SessionInfo.SessionID,
+                firstInfo.SessionInfo.HasDetailData || secondinfo.SessionInfo.HasDetailData,
+                firstInfo.SessionInfo.Prescription, firstInfo.SessionInfo.DeviceModelNumber, 
+                firstInfo.SessionInfo.ModeVariant);
 
-            ((SessionInfoV6)mergedInfo).ChannelTypes = ((SessionInfoV6)((DaySessionInfoV3)firstInfo).SessionInfo).ChannelTypes;
-            foreach (PeriodicChannelTypes channelType in ((SessionInfoV6)((DaySessionInfoV3)secondinfo).SessionInfo).ChannelTypes)
+            mergedInfo.ChannelTypes = firstInfo.SessionInfo.ChannelTypes;
+            foreach (PeriodicChannelTypes channelType in secondinfo.SessionInfo.ChannelTypes)
             {
-                if (((SessionInfoV6)mergedInfo).ChannelTypes.Contains(channelType) == false)
+                if (mergedInfo.ChannelTypes.Contains(channelType) == false)
                 {
-                    ((SessionInfoV6)mergedInfo).ChannelTypes.Add(channelType);
+                    mergedInfo.ChannelTypes.Add(channelType);
                 }
             }
-            ((SessionInfoV6)mergedInfo).HasWaveForm = (((SessionInfoV6)((DaySessionInfoV3)firstInfo).SessionInfo).HasWaveForm) || (((SessionInfoV6)((DaySessionInfoV3)secondinfo).SessionInfo).HasWaveForm);
+            mergedInfo.HasWaveForm = firstInfo.SessionInfo.HasWaveForm || secondinfo.SessionInfo.HasWaveForm;
 
-            DaySessionInfo info = new DaySessionInfo(((DaySessionInfoV3)firstInfo).SessionConnectDurationInDay, ((DaySessionInfoV3)firstInfo).SessionDurationInDay, mergedInfo,
-                ((DaySessionInfoV3)firstInfo).DayRelativeStartTime, ((DaySessionInfoV3)firstInfo).TotalConnect);
+            DaySessionInfo info = new DaySessionInfo(firstInfo.SessionConnectDurationInDay, firstInfo.SessionDurationInDay, mergedInfo,
+                firstInfo.DayRelativeStartTime, firstInfo.TotalConnect);
 
             return info;
         }
@@ -1066,22 +1063,22 @@ namespace Zentevik.Obtedex.TherapySummarization.PTD
             float blowerTime = 0.0f;
             float connectTime = 0.0f;
 
-            if (((SummarizedDayV6)mergedDay).ConnectTimePOU != null && ((SummarizedDayV6)mergedDay).ConnectTimePOU.Count > 0)
+            if (mergedDay.ConnectTimePOU != null && mergedDay.ConnectTimePOU.Count > 0)
             {
-                foreach (AbsoluteTimeDuration connectDuration in ((SummarizedDayV6)mergedDay).ConnectTimePOU)
+                foreach (AbsoluteTimeDuration connectDuration in mergedDay.ConnectTimePOU)
                 {
-                    connectTime += (float)((AbsoluteTimeDurationV3)connectDuration).Duration.TotalSeconds;
+                    connectTime += (float)connectDuration.Duration.TotalSeconds;
                 }
             }
             else
             {
                 connectTime = -1.0f;
             }
-            if (((SummarizedDayV6)mergedDay).BlowerTimePOU != null && ((SummarizedDayV6)mergedDay).BlowerTimePOU.Count > 0)
+            if (mergedDay.BlowerTimePOU != null && mergedDay.BlowerTimePOU.Count > 0)
             {
-                foreach (AbsoluteTimeDuration blwrDuration in ((SummarizedDayV6)mergedDay).BlowerTimePOU)
+                foreach (AbsoluteTimeDuration blwrDuration in mergedDay.BlowerTimePOU)
                 {
-                    blowerTime += (float)((AbsoluteTimeDurationV3)blwrDuration).Duration.TotalSeconds;
+                    blowerTime += (float)blwrDuration.Duration.TotalSeconds;
                 }
             }
             else
@@ -1089,8 +1086,8 @@ namespace Zentevik.Obtedex.TherapySummarization.PTD
                 blowerTime = -1.0f;
             }
             
-            ((SummarizedDayV6)mergedDay).BlowerTimeDuration = blowerTime;
-            ((SummarizedDayV6)mergedDay).ConnectTimeDuration = connectTime;
+            mergedDay.BlowerTimeDuration = blowerTime;
+            mergedDay.ConnectTimeDuration = connectTime;
         }
         
         /// <summary>
@@ -1102,17 +1099,17 @@ namespace Zentevik.Obtedex.TherapySummarization.PTD
 
             foreach (AbsoluteTimeDuration time in list1)
             {
-                if (mergedTime.ContainsKey(((AbsoluteTimeDurationV3)time).AbsoluteDateTime) == false)
+                if (mergedTime.ContainsKey(time.AbsoluteDateTime) == false)
                 {
-                    mergedTime.Add(((AbsoluteTimeDurationV3)time).AbsoluteDateTime, time);
+                    mergedTime.Add(time.AbsoluteDateTime, time);
                 }
             }
 
             foreach (AbsoluteTimeDuration time in list2)
             {
-                if (mergedTime.ContainsKey(((AbsoluteTimeDurationV3)time).AbsoluteDateTime) == false)
+                if (mergedTime.ContainsKey(time.AbsoluteDateTime) == false)
                 {
-                    mergedTime.Add(((AbsoluteTimeDurationV3)time).AbsoluteDateTime, time);
+                    mergedTime.Add(time.AbsoluteDateTime, time);
                 }
             }
 
@@ -1128,17 +1125,17 @@ namespace Zentevik.Obtedex.TherapySummarization.PTD
 
             foreach (RelativeTimeData time in list1)
             {
-                if (mergedTime.ContainsKey(((RelativeTimeDataV3)time).RelativeTime) == false)
+                if (mergedTime.ContainsKey(time.RelativeTime) == false)
                 {
-                    mergedTime.Add(((RelativeTimeDataV3)time).RelativeTime, time);
+                    mergedTime.Add(time.RelativeTime, time);
                 }
             }
 
             foreach (RelativeTimeData time in list2)
             {
-                if (mergedTime.ContainsKey(((RelativeTimeDataV3)time).RelativeTime) == false)
+                if (mergedTime.ContainsKey(time.RelativeTime) == false)
                 {
-                    mergedTime.Add(((RelativeTimeDataV3)time).RelativeTime, time);
+                    mergedTime.Add(time.RelativeTime, time);
                 }
             }
 

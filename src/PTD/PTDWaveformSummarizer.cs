@@ -5,8 +5,6 @@ using Zentevik.Obtedex.TherapyDataContainers.PTD.Periodic;
 using Zentevik.Obtedex.TherapyDataContainers.PSTD;
 using Zentevik.Obtedex.TherapyDataContainers.PTD;
 using Zentevik.Obtedex.TherapyDataContainers.PTD.Statistics;
-using Zentevik.Obtedex.TherapyDataContainers.PSTD.V6;
-using Zentevik.Obtedex.TherapyDataContainers.PSTD.V3;
 
 namespace Zentevik.Obtedex.TherapySummarization.PTD
 {
@@ -46,11 +44,11 @@ namespace Zentevik.Obtedex.TherapySummarization.PTD
             foreach (SessionInfo info in sessionStorage.GetSessionInfo().Values)
             {
                 IList<PeriodicChannelTypes> ctypesInfo = IsWaveFormSession(info);
-                ((SessionInfoV6)info).ChannelTypes = ctypesInfo;
+                info.ChannelTypes = ctypesInfo;
                 if (ctypesInfo.Count > 0)
                 {
-                    ((SessionInfoV6)info).HasWaveForm = true;
-                    waveformSessionsBySid.Add(((SessionInfoV6)info).SessionID, info);
+                    info.HasWaveForm = true;
+                    waveformSessionsBySid.Add(info.SessionID, info);
                 }
             }
         }
@@ -65,7 +63,7 @@ namespace Zentevik.Obtedex.TherapySummarization.PTD
 
             foreach (uint sid in channels.Keys)
             {
-                if (sid == ((SessionInfoV6)info).SessionID)
+                if (sid == info.SessionID)
                 {
                     List<Channel> sessionChannels = null;
                     if (channels.TryGetValue(sid, out sessionChannels))
@@ -110,14 +108,14 @@ namespace Zentevik.Obtedex.TherapySummarization.PTD
 
                 foreach (DaySessionInfo dayProportionedSessionWithWaveForm in dayProportionedSessionsInfo.Values)
                 {
-                    if (waveformSessionsBySid.ContainsKey(((SessionInfoV6)((DaySessionInfoV3)dayProportionedSessionWithWaveForm).SessionInfo).SessionID))
+                    if (waveformSessionsBySid.ContainsKey(dayProportionedSessionWithWaveForm.SessionInfo.SessionID))
                     {
                         IList<PeriodicChannelTypes> periodicChannelTypes = new List<PeriodicChannelTypes>();
                         IList<RelativeTimePeriodicChannel> relativeTimePeriodicChannels;
                         // checking for wave form
                         if (this.IsWaveFormOfSessionInDay(dayProportionedSessionsInfoSameDay.Key, dayProportionedSessionWithWaveForm, out periodicChannelTypes, out relativeTimePeriodicChannels))
                         {
-                            ((SessionInfoV6)((DaySessionInfoV3)dayProportionedSessionWithWaveForm).SessionInfo).HasWaveForm = true;
+                            dayProportionedSessionWithWaveForm.SessionInfo.HasWaveForm = true;
                         }
 
                         if (relativeTimePeriodicChannels.Count > 0)
@@ -131,7 +129,7 @@ namespace Zentevik.Obtedex.TherapySummarization.PTD
                             channels[dayProportionedSessionsInfoSameDay.Key].AddRange(relativeTimePeriodicChannels);
                         }
 
-                        ((SessionInfoV6)((DaySessionInfoV3)dayProportionedSessionWithWaveForm).SessionInfo).ChannelTypes = periodicChannelTypes;
+                        dayProportionedSessionWithWaveForm.SessionInfo.ChannelTypes = periodicChannelTypes;
                     }
                 }
             }
@@ -154,10 +152,10 @@ namespace Zentevik.Obtedex.TherapySummarization.PTD
 
             List<Channel> sessionChannels;
             // make sure the channels exist for the session ID to do the check of whether session has a wave form.
-            if (!channels.TryGetValue(((SessionInfoV6)((DaySessionInfoV3)dayProportionedSessionWithWaveForm).SessionInfo).SessionID, out sessionChannels))
+            if (!channels.TryGetValue(dayProportionedSessionWithWaveForm.SessionInfo.SessionID, out sessionChannels))
                 return false;
 
-            bool result = this.IsWaveformInDay(day, sessionChannels, ((SessionInfoV6)((DaySessionInfoV3)dayProportionedSessionWithWaveForm).SessionInfo).SessionID, out channelTypes, out relativePeriodicChannels);
+            bool result = this.IsWaveformInDay(day, sessionChannels, dayProportionedSessionWithWaveForm.SessionInfo.SessionID, out channelTypes, out relativePeriodicChannels);
 
             return result;
         }
@@ -249,7 +247,7 @@ namespace Zentevik.Obtedex.TherapySummarization.PTD
                     TimeSpan startRelativeTime = waveLetDate - day;
                     List<float> periodicDataList = periodicWavelet.PeriodicData;
                     RelativeTimePeriodicWavelet relativePeriodicWavelet = new RelativeTimePeriodicWavelet(startRelativeTime, sessionID, periodicDataList);
-                    ((RelativeTimePeriodicChannelV3)relativePeriodicChannel).AddWavelet(relativePeriodicWavelet);
+                    relativePeriodicChannel.AddWavelet(relativePeriodicWavelet);
                 }
                 else
                 {
@@ -274,7 +272,7 @@ namespace Zentevik.Obtedex.TherapySummarization.PTD
                     // Create relative time wavelet
                     List<float> periodicDataList = periodicWavelet.PeriodicData.GetRange(startIndex, endIndex - startIndex);
                     RelativeTimePeriodicWavelet relativePeriodicWavelet = new RelativeTimePeriodicWavelet(startRelativeTime, sessionID, periodicDataList);
-                    ((RelativeTimePeriodicChannelV3)relativePeriodicChannel).AddWavelet(relativePeriodicWavelet);
+                    relativePeriodicChannel.AddWavelet(relativePeriodicWavelet);
                 }
             }
 

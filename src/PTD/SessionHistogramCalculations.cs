@@ -3,8 +3,6 @@ using Zentevik.Obtedex.TherapyDataContainers.PSTD;
 using Zentevik.Obtedex.TherapyDataContainers.PTD.Statistics;
 using Zentevik.Obtedex.TherapyDataContainers.PTD.Statistics.Histogram;
 using Zentevik.Obtedex.TherapyDataContainers.PTD;
-using Zentevik.Obtedex.TherapyDataContainers.PSTD.V6;
-using Zentevik.Obtedex.TherapyDataContainers.PSTD.V5;
 using Zentevik.Obtedex.TherapyDataContainers;
 using Zentevik.Obtedex.TherapyDataContainers.Base;
 
@@ -59,22 +57,22 @@ namespace Zentevik.Obtedex.TherapySummarization.PTD
 
         private static void SetHistogramCounterValue(TherapyModes mode, TherapyModeVariantFlags modeVariant, DeviceDataSource source, PressureType pressureType, uint value, HistogramCounterAtPressureData counterAtPressure)
         {
-            ((HistogramCounterAtPressureDataV5)counterAtPressure).TherapyMode = mode;
-            ((HistogramCounterAtPressureDataV5)counterAtPressure).ModeVariant = modeVariant;
-            ((HistogramCounterAtPressureDataV5)counterAtPressure).DeviceDataSource = source;
+            counterAtPressure.TherapyMode = mode;
+            counterAtPressure.ModeVariant = modeVariant;
+            counterAtPressure.DeviceDataSource = source;
 
             switch (pressureType)
             {
                 case PressureType.PressureCpap:
-                    ((HistogramCounterAtPressureDataV5)counterAtPressure).CpapCounterAtPressure += value;
+                    counterAtPressure.CpapCounterAtPressure += value;
                     break;
 
                 case PressureType.PressureEpap:
-                    ((HistogramCounterAtPressureDataV5)counterAtPressure).EpapCounterAtPressure += value;
+                    counterAtPressure.EpapCounterAtPressure += value;
                     break;
 
                 case PressureType.PressureIpap:
-                    ((HistogramCounterAtPressureDataV5)counterAtPressure).IpapCounterAtPressure += value;
+                    counterAtPressure.IpapCounterAtPressure += value;
                     break;
             }
         }
