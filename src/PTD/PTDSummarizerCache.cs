@@ -672,7 +672,7 @@ namespace Zentevik.Obtedex.TherapySummarization.PTD
         {
             SummaryContainer calcsValues = summaryCalcs.SummaryContainer;
             float prevSeconds = 0.0f;
-            HumidificationMethod preferredMethod = (HumidificationMethod)(-1);
+            HumidificationMethod preferredMethod = HumidificationMethod.Unknown;
 
             if (calcsValues.humidifierSetting.TotalDuration > TimeSpan.Zero)
             {
