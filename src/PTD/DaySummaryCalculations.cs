@@ -66,13 +66,13 @@ namespace Zentevik.Obtedex.TherapySummarization.PTD
         {
             if (pair.TZAdjustedSession.Session.TherapyDeviceSummary != null)
             {
-                TherapyDeviceSummary summary = (TherapyDeviceSummary)pair.TZAdjustedSession.Session.TherapyDeviceSummary;
+                TherapyDeviceSummary summary = pair.TZAdjustedSession.Session.TherapyDeviceSummary;
                 PerformCalculation(summary, pair);
             }
 
             if (pair.TZAdjustedSession.Session.OximetrySummary != null)
             {
-                SessionSummary summary = (SessionSummary)pair.TZAdjustedSession.Session.OximetrySummary;
+                SessionSummary summary = pair.TZAdjustedSession.Session.OximetrySummary;
                 PerformCalculation(summary, pair);
             }
 
@@ -583,122 +583,122 @@ namespace Zentevik.Obtedex.TherapySummarization.PTD
                         }
                         break;
                     case Statistics.PeakFlow:
-                        summaryContainer.peakFlow.AddValue((float)duration.TotalSeconds * (float)value);
+                        summaryContainer.peakFlow.AddValue((float)duration.TotalSeconds * value);
                         summaryContainer.peakFlow.TotalDuration += duration;
                         break;
                     case Statistics.EpapPressureMean:
-                        summaryContainer.avgEpap.AddValue((float)duration.TotalSeconds * (float)value);
+                        summaryContainer.avgEpap.AddValue((float)duration.TotalSeconds * value);
                         summaryContainer.avgEpap.TotalDuration += duration;
                         break;
                     case Statistics.IpapPressureMean:
-                        summaryContainer.avgIpap.AddValue((float)duration.TotalSeconds * (float)value);
+                        summaryContainer.avgIpap.AddValue((float)duration.TotalSeconds * value);
                         summaryContainer.avgIpap.TotalDuration += duration;
                         break;
                     case Statistics.PercentSpontaneousBreathing:
-                        summaryContainer.pctTrigBreaths.AddValue((float)duration.TotalSeconds * (float)value);
+                        summaryContainer.pctTrigBreaths.AddValue((float)duration.TotalSeconds * value);
                         summaryContainer.pctTrigBreaths.TotalDuration += duration;
                         break;
                     case Statistics.MinuteVentilation:
-                        summaryContainer.avgMinuteVent.AddValue((float)duration.TotalSeconds * (float)value);
+                        summaryContainer.avgMinuteVent.AddValue((float)duration.TotalSeconds * value);
                         summaryContainer.avgMinuteVent.TotalDuration += duration;
                         break;
                     case Statistics.PressureSupportMean:
-                        summaryContainer.avgPressureSupport.AddValue((float)duration.TotalSeconds * (float)value);
+                        summaryContainer.avgPressureSupport.AddValue((float)duration.TotalSeconds * value);
                         summaryContainer.avgPressureSupport.TotalDuration += duration;
 
                         break;
                     case Statistics.NinetyPercPs:
-                        summaryContainer.ninetyPercentPressureSupport.AddValue((float)duration.TotalSeconds * (float)value);
+                        summaryContainer.ninetyPercentPressureSupport.AddValue((float)duration.TotalSeconds * value);
                         summaryContainer.ninetyPercentPressureSupport.TotalDuration += duration;
                         break;
 
                     //AHI stats
                     case Statistics.ApneaIndex:
-                        summaryContainer.apneaIndex.AddValue((float)duration.TotalSeconds * (float)value);
+                        summaryContainer.apneaIndex.AddValue((float)duration.TotalSeconds * value);
                         summaryContainer.apneaIndex.TotalDuration += duration;
                         break;
                     case Statistics.NrahIndex:
-                        summaryContainer.nrahIndex.AddValue((float)duration.TotalSeconds * (float)value);
+                        summaryContainer.nrahIndex.AddValue((float)duration.TotalSeconds * value);
                         summaryContainer.nrahIndex.TotalDuration += duration;
                         break;
                     case Statistics.HypopneaIndex:
-                        summaryContainer.hypopneaIndex.AddValue((float)duration.TotalSeconds * (float)value);
+                        summaryContainer.hypopneaIndex.AddValue((float)duration.TotalSeconds * value);
                         summaryContainer.hypopneaIndex.TotalDuration += duration;
                         break;
                     case Statistics.VariableUnknownIndex:
-                        summaryContainer.clearAirwayHypopneaIndex.AddValue((float)duration.TotalSeconds * (float)value);
+                        summaryContainer.clearAirwayHypopneaIndex.AddValue((float)duration.TotalSeconds * value);
                         summaryContainer.clearAirwayHypopneaIndex.TotalDuration += duration;
                         break;
                     case Statistics.VariableObstructedIndex:
-                        summaryContainer.obstructedAirwayHypopneaIndex.AddValue((float)duration.TotalSeconds * (float)value);
+                        summaryContainer.obstructedAirwayHypopneaIndex.AddValue((float)duration.TotalSeconds * value);
                         summaryContainer.obstructedAirwayHypopneaIndex.TotalDuration += duration;
                         break;
                     case Statistics.FlowLimitationIndex:
-                        summaryContainer.flowLimitationIndex.AddValue((float)duration.TotalSeconds * (float)value);
+                        summaryContainer.flowLimitationIndex.AddValue((float)duration.TotalSeconds * value);
                         summaryContainer.flowLimitationIndex.TotalDuration += duration;
                         break;
                     case Statistics.VibratorySnore:
-                        summaryContainer.vibratorySnoreIndex.AddValue((float)duration.TotalSeconds * (float)value);
+                        summaryContainer.vibratorySnoreIndex.AddValue((float)duration.TotalSeconds * value);
                         summaryContainer.vibratorySnoreIndex.TotalDuration += duration;
                         break;
                     case Statistics.UncertainApnea:
-                        summaryContainer.clearAirwayApneaIndex.AddValue((float)duration.TotalSeconds * (float)value);
+                        summaryContainer.clearAirwayApneaIndex.AddValue((float)duration.TotalSeconds * value);
                         summaryContainer.clearAirwayApneaIndex.TotalDuration += duration;
                         break;
                     case Statistics.ObstructedApnea:
-                        summaryContainer.obstructedAirwayApneaIndex.AddValue((float)duration.TotalSeconds * (float)value);
+                        summaryContainer.obstructedAirwayApneaIndex.AddValue((float)duration.TotalSeconds * value);
                         summaryContainer.obstructedAirwayApneaIndex.TotalDuration += duration;
                         break;
                     case Statistics.ReraIndex:
-                        summaryContainer.reraIndex.AddValue((float)duration.TotalSeconds * (float)value);
+                        summaryContainer.reraIndex.AddValue((float)duration.TotalSeconds * value);
                         summaryContainer.reraIndex.TotalDuration += duration;
                         break;
                     case Statistics.AhiInLargeLeak:
-                        summaryContainer.largeLeakAHIndex.AddValue((float)duration.TotalSeconds * (float)value);
+                        summaryContainer.largeLeakAHIndex.AddValue((float)duration.TotalSeconds * value);
                         summaryContainer.largeLeakAHIndex.TotalDuration += duration;
                         break;
                     case Statistics.NumberOfApneaEvents:
-                        summaryContainer.apneaCount.AddValue((float)value * (float)(duration.TotalSeconds /
+                        summaryContainer.apneaCount.AddValue(value * (float)(duration.TotalSeconds /
                                                                                     sessionConnectDuration.TotalSeconds));
                         summaryContainer.apneaCount.TotalDuration += duration;
                         break;
                     case Statistics.PatientDisconnections:
-                        summaryContainer.patientDiscoCount.AddValue((float)value * (float)(duration.TotalSeconds /
+                        summaryContainer.patientDiscoCount.AddValue(value * (float)(duration.TotalSeconds /
                                                                                     sessionConnectDuration.TotalSeconds));
                         summaryContainer.patientDiscoCount.TotalDuration += duration;
                         break;
                     case Statistics.HighPressureEvents:
-                        summaryContainer.highPressure.AddValue((float)value * (float)(duration.TotalSeconds /
+                        summaryContainer.highPressure.AddValue(value * (float)(duration.TotalSeconds /
                                                                                     sessionConnectDuration.TotalSeconds));
                         summaryContainer.highPressure.TotalDuration += duration;
                         break;
                     case Statistics.LowPressureEvents:
-                        summaryContainer.lowPressure.AddValue((float)value * (float)(duration.TotalSeconds /
+                        summaryContainer.lowPressure.AddValue(value * (float)(duration.TotalSeconds /
                                                                                     sessionConnectDuration.TotalSeconds));
                         summaryContainer.lowPressure.TotalDuration += duration;
                         break;
                     case Statistics.LowMinuteVentilationEvents:
-                        summaryContainer.lowMinuteVent.AddValue((float)value * (float)(duration.TotalSeconds /
+                        summaryContainer.lowMinuteVent.AddValue(value * (float)(duration.TotalSeconds /
                                                                                     sessionConnectDuration.TotalSeconds));
                         summaryContainer.lowMinuteVent.TotalDuration += duration;
                         break;
                     case Statistics.ApneaAlarms:
-                        summaryContainer.apneaAlarm.AddValue((float)value * (float)(duration.TotalSeconds /
+                        summaryContainer.apneaAlarm.AddValue(value * (float)(duration.TotalSeconds /
                                                                                     sessionConnectDuration.TotalSeconds));
                         summaryContainer.apneaAlarm.TotalDuration += duration;
                         break;
                     case Statistics.LowPressureSupportEvents:
-                        summaryContainer.lowPressureSupport.AddValue((float)value * (float)(duration.TotalSeconds /
+                        summaryContainer.lowPressureSupport.AddValue(value * (float)(duration.TotalSeconds /
                                                                                     sessionConnectDuration.TotalSeconds));
                         summaryContainer.lowPressureSupport.TotalDuration += duration;
                         break;
                     case Statistics.LowTidalVolumeEvents:
-                        summaryContainer.lowTidalVolume.AddValue((float)value * (float)(duration.TotalSeconds /
+                        summaryContainer.lowTidalVolume.AddValue(value * (float)(duration.TotalSeconds /
                                                                                     sessionConnectDuration.TotalSeconds));
                         summaryContainer.lowTidalVolume.TotalDuration += duration;
                         break;
                     case Statistics.SpO2DesaturationEvents:
-                        summaryContainer.o2DesaturationCount.AddValue((float)value * (float)(duration.TotalSeconds /
+                        summaryContainer.o2DesaturationCount.AddValue(value * (float)(duration.TotalSeconds /
                                                                                     sessionConnectDuration.TotalSeconds));
                         summaryContainer.o2DesaturationCount.TotalDuration += duration;
                         break;
@@ -722,12 +722,12 @@ namespace Zentevik.Obtedex.TherapySummarization.PTD
                         break;
                     // Ramp Events
                     case Statistics.RampEvents:
-                        summaryContainer.rampActivation.AddValue((float)value * (float)(duration.TotalSeconds / sessionConnectDuration.TotalSeconds));
+                        summaryContainer.rampActivation.AddValue(value * (float)(duration.TotalSeconds / sessionConnectDuration.TotalSeconds));
                         summaryContainer.rampActivation.TotalDuration += duration;
                         break;
 
                     case Statistics.Csr:
-                        summaryContainer.csr.AddValue((float)value * (float)(duration.TotalSeconds / sessionConnectDuration.TotalSeconds));
+                        summaryContainer.csr.AddValue(value * (float)(duration.TotalSeconds / sessionConnectDuration.TotalSeconds));
                         summaryContainer.csr.TotalDuration += duration;
                         break;
                     case Statistics.AvgUnintentionalLeak:
@@ -1065,100 +1065,100 @@ namespace Zentevik.Obtedex.TherapySummarization.PTD
                                 summaryContainer.peakFlow.TotalDuration += pair.DayInclusiveSessionConnectDuration;
                                 break;
                             case MMAPTypes.AvgEPAP:
-                                summaryContainer.avgEpap.AddValue((float)duration.TotalSeconds * (float)mnaStat.StatValue);
+                                summaryContainer.avgEpap.AddValue((float)duration.TotalSeconds * mnaStat.StatValue);
                                 summaryContainer.avgEpap.TotalDuration += pair.DayInclusiveSessionConnectDuration;
                                 break;
                             case MMAPTypes.AvgIPAP:
-                                summaryContainer.avgIpap.AddValue((float)duration.TotalSeconds * (float)mnaStat.StatValue);
+                                summaryContainer.avgIpap.AddValue((float)duration.TotalSeconds * mnaStat.StatValue);
                                 summaryContainer.avgIpap.TotalDuration += pair.DayInclusiveSessionConnectDuration;
                                 break;
                             case MMAPTypes.PercentTriggeredBreaths:
-                                summaryContainer.pctTrigBreaths.AddValue((float)duration.TotalSeconds * (float)mnaStat.StatValue);
+                                summaryContainer.pctTrigBreaths.AddValue((float)duration.TotalSeconds * mnaStat.StatValue);
                                 summaryContainer.pctTrigBreaths.TotalDuration += pair.DayInclusiveSessionConnectDuration;
                                 break;
                             case MMAPTypes.MinutesVentilation:
-                                summaryContainer.avgMinuteVent.AddValue((float)duration.TotalSeconds * (float)mnaStat.StatValue);
+                                summaryContainer.avgMinuteVent.AddValue((float)duration.TotalSeconds * mnaStat.StatValue);
                                 summaryContainer.avgMinuteVent.TotalDuration += pair.DayInclusiveSessionConnectDuration;
                                 break;
                             case MMAPTypes.PressureSupportAverage:
-                                summaryContainer.avgPressureSupport.AddValue((float)duration.TotalSeconds * (float)mnaStat.StatValue);
+                                summaryContainer.avgPressureSupport.AddValue((float)duration.TotalSeconds * mnaStat.StatValue);
                                 summaryContainer.avgPressureSupport.TotalDuration += pair.DayInclusiveSessionConnectDuration;
                                 break;
 
                             case MMAPTypes.ApneaIndex:
-                                summaryContainer.apneaIndex.AddValue((float)duration.TotalSeconds * (float)mnaStat.StatValue);
+                                summaryContainer.apneaIndex.AddValue((float)duration.TotalSeconds * mnaStat.StatValue);
                                 summaryContainer.apneaIndex.TotalDuration += pair.DayInclusiveSessionConnectDuration;
                                 break;
                             case MMAPTypes.NRAHIndex:
-                                summaryContainer.nrahIndex.AddValue((float)duration.TotalSeconds * (float)mnaStat.StatValue);
+                                summaryContainer.nrahIndex.AddValue((float)duration.TotalSeconds * mnaStat.StatValue);
                                 summaryContainer.nrahIndex.TotalDuration += pair.DayInclusiveSessionConnectDuration;
                                 break;
                             case MMAPTypes.HypopneaIndex:
-                                summaryContainer.hypopneaIndex.AddValue((float)duration.TotalSeconds * (float)mnaStat.StatValue);
+                                summaryContainer.hypopneaIndex.AddValue((float)duration.TotalSeconds * mnaStat.StatValue);
                                 summaryContainer.hypopneaIndex.TotalDuration += pair.DayInclusiveSessionConnectDuration;
                                 break;
                             case MMAPTypes.VariableHypopneaIndex:
-                                summaryContainer.clearAirwayHypopneaIndex.AddValue((float)duration.TotalSeconds * (float)mnaStat.StatValue);
+                                summaryContainer.clearAirwayHypopneaIndex.AddValue((float)duration.TotalSeconds * mnaStat.StatValue);
                                 summaryContainer.clearAirwayHypopneaIndex.TotalDuration += pair.DayInclusiveSessionConnectDuration;
                                 break;
                             case MMAPTypes.VariableObstructiveIndex:
-                                summaryContainer.obstructedAirwayHypopneaIndex.AddValue((float)duration.TotalSeconds * (float)mnaStat.StatValue);
+                                summaryContainer.obstructedAirwayHypopneaIndex.AddValue((float)duration.TotalSeconds * mnaStat.StatValue);
                                 summaryContainer.obstructedAirwayHypopneaIndex.TotalDuration += pair.DayInclusiveSessionConnectDuration;
                                 break;
                             case MMAPTypes.FlowLimitIndex:
-                                summaryContainer.flowLimitationIndex.AddValue((float)duration.TotalSeconds * (float)mnaStat.StatValue);
+                                summaryContainer.flowLimitationIndex.AddValue((float)duration.TotalSeconds * mnaStat.StatValue);
                                 summaryContainer.flowLimitationIndex.TotalDuration += pair.DayInclusiveSessionConnectDuration;
                                 break;
                             case MMAPTypes.VibratorySnoreIndex:
-                                summaryContainer.vibratorySnoreIndex.AddValue((float)duration.TotalSeconds * (float)mnaStat.StatValue);
+                                summaryContainer.vibratorySnoreIndex.AddValue((float)duration.TotalSeconds * mnaStat.StatValue);
                                 summaryContainer.vibratorySnoreIndex.TotalDuration += pair.DayInclusiveSessionConnectDuration;
                                 break;
                             case MMAPTypes.ClearAirwayApneaIndex:
-                                summaryContainer.clearAirwayApneaIndex.AddValue((float)duration.TotalSeconds * (float)mnaStat.StatValue);
+                                summaryContainer.clearAirwayApneaIndex.AddValue((float)duration.TotalSeconds * mnaStat.StatValue);
                                 summaryContainer.clearAirwayApneaIndex.TotalDuration += pair.DayInclusiveSessionConnectDuration;
                                 break;
                             case MMAPTypes.ObstructedApneaIndex:
-                                summaryContainer.obstructedAirwayApneaIndex.AddValue((float)duration.TotalSeconds * (float)mnaStat.StatValue);
+                                summaryContainer.obstructedAirwayApneaIndex.AddValue((float)duration.TotalSeconds * mnaStat.StatValue);
                                 summaryContainer.obstructedAirwayApneaIndex.TotalDuration += pair.DayInclusiveSessionConnectDuration;
                                 break;
                             case MMAPTypes.ReraIndex:
-                                summaryContainer.reraIndex.AddValue((float)duration.TotalSeconds * (float)mnaStat.StatValue);
+                                summaryContainer.reraIndex.AddValue((float)duration.TotalSeconds * mnaStat.StatValue);
                                 summaryContainer.reraIndex.TotalDuration += pair.DayInclusiveSessionConnectDuration;
                                 break;
                             case MMAPTypes.AhiLargeLeakIndex:
-                                summaryContainer.largeLeakAHIndex.AddValue((float)duration.TotalSeconds * (float)mnaStat.StatValue);
+                                summaryContainer.largeLeakAHIndex.AddValue((float)duration.TotalSeconds * mnaStat.StatValue);
                                 summaryContainer.largeLeakAHIndex.TotalDuration += pair.DayInclusiveSessionConnectDuration;
                                 break;
                             case MMAPTypes.MinAPAPpressure:
-                                summaryContainer.minAPAPpressure.AddValue((float)duration.TotalSeconds * (float)mnaStat.StatValue);
+                                summaryContainer.minAPAPpressure.AddValue((float)duration.TotalSeconds * mnaStat.StatValue);
                                 summaryContainer.minAPAPpressure.TotalDuration += pair.DayInclusiveSessionConnectDuration;
                                 break;
                             case MMAPTypes.MaxEpapPressureSetting:
-                                summaryContainer.maxEpapPressureSetting.AddValue((float)duration.TotalSeconds * (float)mnaStat.StatValue);
+                                summaryContainer.maxEpapPressureSetting.AddValue((float)duration.TotalSeconds * mnaStat.StatValue);
                                 summaryContainer.maxEpapPressureSetting.TotalDuration += pair.DayInclusiveSessionConnectDuration;
                                 break;
                             case MMAPTypes.TitAvgMaxInhaledExhaled:
-                                summaryContainer.avgTitTot.AddValue((float)duration.TotalSeconds * (float)mnaStat.StatValue);
+                                summaryContainer.avgTitTot.AddValue((float)duration.TotalSeconds * mnaStat.StatValue);
                                 summaryContainer.avgTitTot.TotalDuration += pair.DayInclusiveSessionConnectDuration;
                                 break;
                             case MMAPTypes.MinPressureSupport:
-                                summaryContainer.minPressureSupportSetting.AddValue((float)duration.TotalSeconds * (float)mnaStat.StatValue);
+                                summaryContainer.minPressureSupportSetting.AddValue((float)duration.TotalSeconds * mnaStat.StatValue);
                                 summaryContainer.minPressureSupportSetting.TotalDuration += pair.DayInclusiveSessionConnectDuration;
                                 break;
                             case MMAPTypes.MaxPressureSupport:
-                                summaryContainer.maxPressureSupportSetting.AddValue((float)duration.TotalSeconds * (float)mnaStat.StatValue);
+                                summaryContainer.maxPressureSupportSetting.AddValue((float)duration.TotalSeconds * mnaStat.StatValue);
                                 summaryContainer.maxPressureSupportSetting.TotalDuration += pair.DayInclusiveSessionConnectDuration;
                                 break;
                             case MMAPTypes.PressureSupportAverageTherapyPressure:
-                                summaryContainer.pressureSupportSetting.AddValue((float)duration.TotalSeconds * (float)mnaStat.StatValue);
+                                summaryContainer.pressureSupportSetting.AddValue((float)duration.TotalSeconds * mnaStat.StatValue);
                                 summaryContainer.pressureSupportSetting.TotalDuration += pair.DayInclusiveSessionConnectDuration;
                                 break;
                             case MMAPTypes.PressureMax:
-                                summaryContainer.maxPressureSetting.AddValue((float)duration.TotalSeconds * (float)mnaStat.StatValue);
+                                summaryContainer.maxPressureSetting.AddValue((float)duration.TotalSeconds * mnaStat.StatValue);
                                 summaryContainer.maxPressureSetting.TotalDuration += pair.DayInclusiveSessionConnectDuration;
                                 break;
                             case MMAPTypes.BreathRate:
-                                summaryContainer.breathRateSetting.AddValue((float)duration.TotalSeconds * (float)mnaStat.StatValue);
+                                summaryContainer.breathRateSetting.AddValue((float)duration.TotalSeconds * mnaStat.StatValue);
                                 summaryContainer.breathRateSetting.TotalDuration += pair.DayInclusiveSessionConnectDuration;
                                 break;
                             case MMAPTypes.VariableBreathingIndex:

@@ -721,7 +721,7 @@ namespace Zentevik.Obtedex.TherapySummarization.PTD
 
             if (calcsValues.secondsOfLargeLeak.TotalDuration > TimeSpan.Zero)
             {
-                mergedDay.AddDayStatistic(Statistics.AirLeaksSeconds, (float)calcsValues.secondsOfLargeLeak.CurrentValue);
+                mergedDay.AddDayStatistic(Statistics.AirLeaksSeconds, calcsValues.secondsOfLargeLeak.CurrentValue);
                 if (calcsValues.secondsOfLargeLeak.TotalDuration.TotalSeconds > 0.0)
                 {
                     float maskFitPercentage = SummarizationCalculations.GetMaskFitPercentage(calcsValues.secondsOfLargeLeak.CurrentValue, (float)calcsValues.secondsOfLargeLeak.TotalDuration.TotalSeconds);
@@ -895,7 +895,7 @@ namespace Zentevik.Obtedex.TherapySummarization.PTD
 
             if (calcsValues.secondsOfClassicHumidification.TotalDuration > TimeSpan.Zero)
             {
-                mergedDay.AddDayStatistic(Statistics.ClassicHumidificationDurationinSeconds, (float)calcsValues.secondsOfClassicHumidification.CurrentValue);
+                mergedDay.AddDayStatistic(Statistics.ClassicHumidificationDurationinSeconds, calcsValues.secondsOfClassicHumidification.CurrentValue);
                 if (calcsValues.secondsOfClassicHumidification.CurrentValue > prevSeconds)
                 {
                     prevSeconds = calcsValues.secondsOfClassicHumidification.CurrentValue;
@@ -904,7 +904,7 @@ namespace Zentevik.Obtedex.TherapySummarization.PTD
             }
             if (calcsValues.secondsOfSystemOneHumidification.TotalDuration > TimeSpan.Zero)
             {
-                mergedDay.AddDayStatistic(Statistics.SmartHumidificationDurationinSeconds, (float)calcsValues.secondsOfSystemOneHumidification.CurrentValue);
+                mergedDay.AddDayStatistic(Statistics.SmartHumidificationDurationinSeconds, calcsValues.secondsOfSystemOneHumidification.CurrentValue);
                 if (calcsValues.secondsOfSystemOneHumidification.CurrentValue > prevSeconds)
                 {
                     prevSeconds = calcsValues.secondsOfSystemOneHumidification.CurrentValue;
@@ -913,7 +913,7 @@ namespace Zentevik.Obtedex.TherapySummarization.PTD
             }
             if (calcsValues.secondsOfHeatedTubeHumidification.TotalDuration > TimeSpan.Zero)
             {
-                mergedDay.AddDayStatistic(Statistics.AutoHeatedTubingDurationinseconds, (float)calcsValues.secondsOfHeatedTubeHumidification.CurrentValue);
+                mergedDay.AddDayStatistic(Statistics.AutoHeatedTubingDurationinseconds, calcsValues.secondsOfHeatedTubeHumidification.CurrentValue);
                 if (calcsValues.secondsOfHeatedTubeHumidification.CurrentValue > prevSeconds)
                 {
                     prevSeconds = calcsValues.secondsOfHeatedTubeHumidification.CurrentValue;
@@ -922,7 +922,7 @@ namespace Zentevik.Obtedex.TherapySummarization.PTD
             }
             if (calcsValues.secondsOfDisconnectedHumidification.TotalDuration > TimeSpan.Zero)
             {
-                mergedDay.AddDayStatistic(Statistics.DisconnectedHumidificationDurationinSeconds, (float)calcsValues.secondsOfDisconnectedHumidification.CurrentValue);
+                mergedDay.AddDayStatistic(Statistics.DisconnectedHumidificationDurationinSeconds, calcsValues.secondsOfDisconnectedHumidification.CurrentValue);
                 if (calcsValues.secondsOfDisconnectedHumidification.CurrentValue > prevSeconds)
                 {
                     prevSeconds = calcsValues.secondsOfDisconnectedHumidification.CurrentValue;
@@ -931,7 +931,7 @@ namespace Zentevik.Obtedex.TherapySummarization.PTD
             }
             if (calcsValues.secondsOfErrorHumidifcation.TotalDuration > TimeSpan.Zero)
             {
-                mergedDay.AddDayStatistic(Statistics.SensorErrorHumidificationDurationinSeconds, (float)calcsValues.secondsOfErrorHumidifcation.CurrentValue);
+                mergedDay.AddDayStatistic(Statistics.SensorErrorHumidificationDurationinSeconds, calcsValues.secondsOfErrorHumidifcation.CurrentValue);
                 if (calcsValues.secondsOfErrorHumidifcation.CurrentValue > prevSeconds)
                 {
                     prevSeconds = calcsValues.secondsOfErrorHumidifcation.CurrentValue;
@@ -940,7 +940,7 @@ namespace Zentevik.Obtedex.TherapySummarization.PTD
             }
             if (calcsValues.secondsOfPassoverHumidification.TotalDuration > TimeSpan.Zero)
             {
-                mergedDay.AddDayStatistic(Statistics.PassoverHumidificationDurationinSeconds, (float)calcsValues.secondsOfPassoverHumidification.CurrentValue);
+                mergedDay.AddDayStatistic(Statistics.PassoverHumidificationDurationinSeconds, calcsValues.secondsOfPassoverHumidification.CurrentValue);
                 if (calcsValues.secondsOfPassoverHumidification.CurrentValue > prevSeconds)
                 {
                     prevSeconds = calcsValues.secondsOfPassoverHumidification.CurrentValue;

@@ -498,7 +498,7 @@ namespace Zentevik.Obtedex.TherapySummarization.PTD
 
             SetSessionSettingIfValueGTEZero(startTime, Settings.InspiratoryTimeSetting, sessionTrendContainer.inspiratoryTimeSetting.CurrentValue);
 
-            SetSessionStatisticIfValueGTEZero(startTime, Statistics.OpeningAdaptiveThresholdPressure, (float)sessionTrendContainer.openingAdaptiveThresholdPressure.CurrentValue);
+            SetSessionStatisticIfValueGTEZero(startTime, Statistics.OpeningAdaptiveThresholdPressure, sessionTrendContainer.openingAdaptiveThresholdPressure.CurrentValue);
 
             SetSessionSettingIfValueGTEZero(startTime, Settings.LastHumidificationMethodSetting, sessionTrendContainer.lastHumidificationMethodSetting.CurrentValue);
             SetSessionSettingIfValueGTEZero(startTime, Settings.LastHumidityLevelSetting, sessionTrendContainer.lastHumidityLevelSetting.CurrentValue);

@@ -97,7 +97,7 @@ namespace Zentevik.Obtedex.TherapySummarization.PTD
             switch (stat.Type)
             {
                 case StatisticType.CounterStatistic:
-                    CounterStatistic cStatistic = (CounterStatistic)(object)stat;
+                    CounterStatistic cStatistic = (CounterStatistic)stat;
                     switch (cStatistic.CounterType)
                     {
                         case CounterTypes.Patient_Disconnect_Duration_Count:
@@ -185,7 +185,7 @@ namespace Zentevik.Obtedex.TherapySummarization.PTD
                     }
                     break;
                 case StatisticType.MinMaxAvgPctStatistic:
-                    MinMaxAvgPctStatistic mmapStatistic = (MinMaxAvgPctStatistic)(object)stat;
+                    MinMaxAvgPctStatistic mmapStatistic = (MinMaxAvgPctStatistic)stat;
                     switch (mmapStatistic.MMAPType)
                     {
                         case MMAPTypes.Minimum_APAP_Pressure:
@@ -432,7 +432,7 @@ namespace Zentevik.Obtedex.TherapySummarization.PTD
                     }
                     break;
                 case StatisticType.TimeAtStatistic:
-                    TimeAtStatistic toStatistic = (TimeAtStatistic)(object)stat;
+                    TimeAtStatistic toStatistic = (TimeAtStatistic)stat;
                     switch (toStatistic.TimeAtType)
                     {
                         case TimeAtTypes.Patient_Disconnect:

@@ -30,9 +30,7 @@ namespace Zentevik.Obtedex.TherapySummarization.PTD
         public static float GetMaskFitPercentage(float secondsOfLargeLeak, float totalSeconds)
         {
             if (totalSeconds <= 0f) return -1f;
-            float result = 0f;
-            result = 100f - ((secondsOfLargeLeak / totalSeconds) * 100f);
-            return result;
+            return 100f - ((secondsOfLargeLeak / totalSeconds) * 100f);
         }
 
         /// <summary>
@@ -44,9 +42,7 @@ namespace Zentevik.Obtedex.TherapySummarization.PTD
         public static float GetLargeLeakPercentage(float secondsOfLargeLeak, float totalSeconds)
         {
             if (totalSeconds <= 0f) return -1f;
-            float result = 0f;
-            result = (secondsOfLargeLeak / totalSeconds) * 100f;
-            return result;
+            return (secondsOfLargeLeak / totalSeconds) * 100f;
         }
 
         /// <summary>
