@@ -175,7 +175,7 @@ namespace Zentevik.Obtedex.TherapySummarization.PTD
                             counters = histogramContainer.secondsAtPressure[pressure];
                         }
                         break;
-                    case HistogramCounterTypes.HistogramRarYawn:
+                    case HistogramCounterTypes.HistogramRera:
                         if (!histogramContainer.rera.ContainsKey(pressure))
                         {
                             histogramContainer.rera.Add(pressure, counters = new HistogramCounterAtPressureData((float)pressure));

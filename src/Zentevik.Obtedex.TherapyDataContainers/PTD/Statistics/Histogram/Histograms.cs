@@ -27,7 +27,7 @@ namespace Zentevik.Obtedex.TherapyDataContainers.PTD.Statistics.Histogram
         HistogramTotalTimesInTherapy = 9,
         HistogramSeconds = HistogramTotalTimesInTherapy,
         HistogramTotalReras = 10,
-        HistogramRarYawn = HistogramTotalReras,
+        HistogramRera = HistogramTotalReras,
         HistogramTotalObstructiveApneas = 11,
         HistogramObstructedApnea = HistogramTotalObstructiveApneas,
         HistogramTotalClearAirwayApneas = 12,
