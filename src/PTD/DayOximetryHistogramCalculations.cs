@@ -90,7 +90,7 @@ namespace Zentevik.Obtedex.TherapySummarization.PTD
                         foreach (KeyValuePair<int, HistogramCountersAtOxygenSaturationData> kvpCounter in kvp.Value)
                         {
                             int o2SaturationLevel = kvpCounter.Key;
-                            HistogramCountersAtOxygenSaturationData counterAtPressureLevelData = kvpCounter.Value;
+                            HistogramCountersAtOxygenSaturationData counterAtO2SaturationLevelData = kvpCounter.Value;
 
                             HistogramCountersAtOxygenSaturationData ct = null;
                             switch (counter)
@@ -98,14 +98,14 @@ namespace Zentevik.Obtedex.TherapySummarization.PTD
                                 case HistogramCounterAtMeasuredValue.SECS_ON:
                                 {
                                     // Handle seconds on
-                                    ct = AddCounterAtPressureDataToHistogram(o2SaturationLevel, counterAtPressureLevelData, oximetryHistogramContainer.secondsAtO2SaturationLevel);                                    
+                                    ct = AddCounterAtO2SaturationLevelDataToHistogram(o2SaturationLevel, counterAtO2SaturationLevelData, oximetryHistogramContainer.secondsAtO2SaturationLevel);                                    
                                     break;
                                 }
                             }
 
                             if (ct != null)
                             {
-                                ct.CounterAtOximetryLevel += (float)( (counterAtPressureLevelData.CounterAtOximetryLevel) * fractionOfSessionConnectTimeInDay );
+                                ct.CounterAtOximetryLevel += (float)( (counterAtO2SaturationLevelData.CounterAtOximetryLevel) * fractionOfSessionConnectTimeInDay );
                             }
                         }
                     }
@@ -184,13 +184,13 @@ namespace Zentevik.Obtedex.TherapySummarization.PTD
         }
 
         /// <summary>
-        /// Adds the counter at pressure data to the histogram.
+        /// Adds the counter at O2 saturation level data to the histogram.
         /// </summary>
         /// <param name="o2SaturationLevel">The o2 saturation level.</param>
         /// <param name="counterAtO2SaturationLevelData">The counter at O2 saturation level data.</param>
         /// <param name="container">The container.</param>
         /// <returns></returns>
-        private static HistogramCountersAtOxygenSaturationData AddCounterAtPressureDataToHistogram(int o2SaturationLevel, HistogramCountersAtOxygenSaturationData counterAtO2SaturationLevelData, SortedList<int, List<HistogramCountersAtOxygenSaturationData>> container)
+        private static HistogramCountersAtOxygenSaturationData AddCounterAtO2SaturationLevelDataToHistogram(int o2SaturationLevel, HistogramCountersAtOxygenSaturationData counterAtO2SaturationLevelData, SortedList<int, List<HistogramCountersAtOxygenSaturationData>> container)
         {
             DeviceDataSource source = counterAtO2SaturationLevelData.DeviceDataSource;
             HistogramCountersAtOxygenSaturationData ct = null;

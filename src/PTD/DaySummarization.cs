@@ -658,7 +658,7 @@ namespace Zentevik.Obtedex.TherapySummarization.PTD
 
                 oximetryCalcs.AddPairForCalculation(pair);
                 
-                SessionInfo v3Info = new SessionInfo(
+                SessionInfo sessionInfo = new SessionInfo(
                     _transportSource,
                     pair.TZAdjustedSession.Session.TherapyMode, 
                     pair.TZAdjustedSession.Session.DataSource,
@@ -673,7 +673,7 @@ namespace Zentevik.Obtedex.TherapySummarization.PTD
 
                 DaySessionInfo info = new DaySessionInfo(pair.DayInclusiveSessionConnectDuration,
                     pair.DayInclusiveTotalSessionDuration,
-                    v3Info,
+                    sessionInfo,
                     pair.DayRelativeStartTime, 
                     pair.TotalConnect);
 

@@ -1258,13 +1258,13 @@ namespace Zentevik.Obtedex.TherapySummarization.PTD
                                     break;
                                 }
 
-                               TimeAtStatistic sdSO = summary.FindStatistic(TimeAtTypes.ClassicHumidifierModeDuration);
-                               TimeAtStatistic sdHT = summary.FindStatistic(TimeAtTypes.SystemOneHumidifierModeDuration);
-                               float total = (float)(sdSO.StatValue.TotalSeconds + sdHT.StatValue.TotalSeconds);
+                               TimeAtStatistic classicDuration = summary.FindStatistic(TimeAtTypes.ClassicHumidifierModeDuration);
+                               TimeAtStatistic systemOneDuration = summary.FindStatistic(TimeAtTypes.SystemOneHumidifierModeDuration);
+                               float total = (float)(classicDuration.StatValue.TotalSeconds + systemOneDuration.StatValue.TotalSeconds);
 
                                     summaryContainer.avgHumidifierSetting.AddValue(total * mnaStat.StatValue);
-                                    summaryContainer.avgHumidifierSetting.TotalDuration += sdSO.StatValue;
-                                    summaryContainer.avgHumidifierSetting.TotalDuration += sdHT.StatValue;
+                                    summaryContainer.avgHumidifierSetting.TotalDuration += classicDuration.StatValue;
+                                    summaryContainer.avgHumidifierSetting.TotalDuration += systemOneDuration.StatValue;
              
                                break;
                             case MMAPTypes.HumidityLevelSetting:
@@ -1374,50 +1374,50 @@ namespace Zentevik.Obtedex.TherapySummarization.PTD
                                 summaryContainer.avgAmbientHumidity.TotalDuration += pair.DayInclusiveSessionConnectDuration;
                                 break;
                             case CounterTypes.HeatedTubeEnabled:
-                                MinMaxAvgPctStatistic sHtes = summary.FindStatistic(MMAPTypes.HeatedTubeTemperatureAverage);
-                                if (sHtes == null)
+                                MinMaxAvgPctStatistic heatedTubeTemperatureAverage = summary.FindStatistic(MMAPTypes.HeatedTubeTemperatureAverage);
+                                if (heatedTubeTemperatureAverage == null)
                                 {
                                     break;
                                 }
                                 if (currentAverageHeatedTubeSetting != valueNegativeOne &&
-                                    currentAverageHeatedTubeSetting != sHtes.StatValue)
+                                    currentAverageHeatedTubeSetting != heatedTubeTemperatureAverage.StatValue)
                                 {
                                     lastHeatedTubeSettingVaries = 1;
                                 }
 
-                                currentAverageHeatedTubeSetting = sHtes.StatValue;
+                                currentAverageHeatedTubeSetting = heatedTubeTemperatureAverage.StatValue;
                                 summaryContainer.heatedTubeSettingVaries.SetValue(lastHeatedTubeSettingVaries | cStat.StatValue);
                                 lastHeatedTubeSettingVaries |= cStat.StatValue;
                                 summaryContainer.heatedTubeSettingVaries.TotalDuration += duration;
                                 break;
                             case CounterTypes.HumidifierEnabled:
-                                MinMaxAvgPctStatistic sHas = summary.FindStatistic(MMAPTypes.HumidifierTemperatureAverage);
-                                if (sHas == null)
+                                MinMaxAvgPctStatistic humidifierTemperatureAverage = summary.FindStatistic(MMAPTypes.HumidifierTemperatureAverage);
+                                if (humidifierTemperatureAverage == null)
                                 {
                                     break;
                                 }
                                 if (currentAverageHumidifierSetting != valueNegativeOne &&
-                                    currentAverageHumidifierSetting != sHas.StatValue)
+                                    currentAverageHumidifierSetting != humidifierTemperatureAverage.StatValue)
                                 {
                                     lastHumidifierSettingVaries = 1;
                                 }
-                                currentAverageHumidifierSetting = sHas.StatValue;
+                                currentAverageHumidifierSetting = humidifierTemperatureAverage.StatValue;
                                 summaryContainer.humidifierSettingVaries.SetValue(lastHumidifierSettingVaries | cStat.StatValue);
                                 lastHumidifierSettingVaries |= cStat.StatValue;
                                 summaryContainer.humidifierSettingVaries.TotalDuration += duration;
                                 break;
                             case CounterTypes.SystemOneEnabled:
-                                MinMaxAvgPctStatistic seos = summary.FindStatistic(MMAPTypes.HumidityLevelSetting);
-                                if ( seos == null)
+                                MinMaxAvgPctStatistic humidityLevelSetting = summary.FindStatistic(MMAPTypes.HumidityLevelSetting);
+                                if ( humidityLevelSetting == null)
                                 {
                                     break;
                                 }
                                 if (currentAverageHumidityLevelSetting != valueNegativeOne &&
-                                    currentAverageHumidityLevelSetting != seos.StatValue)
+                                    currentAverageHumidityLevelSetting != humidityLevelSetting.StatValue)
                                 {
                                     lastHumidityLevelSettingVaries = 1;
                                 }
-                                currentAverageHumidityLevelSetting = seos.StatValue;
+                                currentAverageHumidityLevelSetting = humidityLevelSetting.StatValue;
                                 summaryContainer.humidityLevelSettingVaries.SetValue(lastHumidityLevelSettingVaries | cStat.StatValue);
                                 lastHumidityLevelSettingVaries |= cStat.StatValue;
                                 summaryContainer.humidityLevelSettingVaries.TotalDuration += duration;

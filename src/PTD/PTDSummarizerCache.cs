@@ -702,15 +702,15 @@ namespace Zentevik.Obtedex.TherapySummarization.PTD
             AddStatisticAverageIfDurationGTZero(ref mergedDay, Statistics.AHIHypopneaClearAirway, calcsValues.clearAirwayHypopneaIndex);
             AddStatisticAverageIfDurationGTZero(ref mergedDay, Statistics.AHIHypopneaObstructive, calcsValues.obstructedAirwayHypopneaIndex);
             AddStatisticAverageIfDurationGTZero(ref mergedDay, Statistics.AHILargeLeaks, calcsValues.largeLeakAHIndex);
-            float staticAHIHypopneaTotal = SummarizationCalculations.GetTotalHypopnea(mergedDay.DayStatistics);
-            mergedDay.AddDayStatistic(Statistics.AHIHypopneaTotal, staticAHIHypopneaTotal);
+            float totalHypopnea = SummarizationCalculations.GetTotalHypopnea(mergedDay.DayStatistics);
+            mergedDay.AddDayStatistic(Statistics.AHIHypopneaTotal, totalHypopnea);
 
             AddStatisticAverageIfDurationGTZero(ref mergedDay, Statistics.AHINRAH, calcsValues.nrahIndex);
             AddStatisticAverageIfDurationGTZero(ref mergedDay, Statistics.AHIApnea, calcsValues.apneaIndex);
             AddStatisticAverageIfDurationGTZero(ref mergedDay, Statistics.AHIApneaClearAirway, calcsValues.clearAirwayApneaIndex);
             AddStatisticAverageIfDurationGTZero(ref mergedDay, Statistics.AHIApneaObstructive, calcsValues.obstructedAirwayApneaIndex);
-            float staticAHITotal = SummarizationCalculations.GetAHI(mergedDay.DayStatistics);
-            mergedDay.AddDayStatistic(Statistics.AHITotal, staticAHITotal);
+            float ahi = SummarizationCalculations.GetAHI(mergedDay.DayStatistics);
+            mergedDay.AddDayStatistic(Statistics.AHITotal, ahi);
             AddStatisticAverageIfDurationGTZero(ref mergedDay, Statistics.FlowLimitationIndex, calcsValues.flowLimitationIndex);
             AddStatisticAverageIfDurationGTZero(ref mergedDay, Statistics.VibratorySnoreIndex, calcsValues.vibratorySnoreIndex);
 
@@ -817,15 +817,15 @@ namespace Zentevik.Obtedex.TherapySummarization.PTD
 
             if (calcsValues.minHeartRate.CurrentValue > 0)
             {
-                float currentMinTitHr = default(float);
+                float currentMinHeartRate = default(float);
 
-                if (mergedDay.GetSummarizedDayStatistic(Statistics.MinHeartRate, ref currentMinTitHr))
+                if (mergedDay.GetSummarizedDayStatistic(Statistics.MinHeartRate, ref currentMinHeartRate))
                 {
-                    if (currentMinTitHr == -1)
+                    if (currentMinHeartRate == -1)
                     {
                         mergedDay.AddDayStatistic(Statistics.MinHeartRate, calcsValues.minHeartRate.CurrentValue);
                     }
-                    else if (calcsValues.minHeartRate.CurrentValue < currentMinTitHr)
+                    else if (calcsValues.minHeartRate.CurrentValue < currentMinHeartRate)
                     {
                         mergedDay.AddDayStatistic(Statistics.MinHeartRate, calcsValues.minHeartRate.CurrentValue);
                     }
@@ -837,10 +837,10 @@ namespace Zentevik.Obtedex.TherapySummarization.PTD
             }
             if (calcsValues.maxHeartRate.CurrentValue > 0)
             {
-                float currentMaxTitHr = -1;
-                if (mergedDay.GetSummarizedDayStatistic(Statistics.MaxHeartRate, ref currentMaxTitHr))
+                float currentMaxHeartRate = -1;
+                if (mergedDay.GetSummarizedDayStatistic(Statistics.MaxHeartRate, ref currentMaxHeartRate))
                 {
-                    if (calcsValues.maxHeartRate.CurrentValue > currentMaxTitHr)
+                    if (calcsValues.maxHeartRate.CurrentValue > currentMaxHeartRate)
                     {
                         mergedDay.AddDayStatistic(Statistics.MaxHeartRate, calcsValues.maxHeartRate.CurrentValue);
                     }
@@ -853,14 +853,14 @@ namespace Zentevik.Obtedex.TherapySummarization.PTD
             AddStatisticAverageIfDurationGTZero(ref mergedDay, Statistics.AvgHeartRate, calcsValues.avgHeartRate);
             if (calcsValues.minO2Saturation.CurrentValue > 0)
             {
-                float currentMinTitMaxOx = -1;
-                if (mergedDay.GetSummarizedDayStatistic(Statistics.MinO2Level, ref currentMinTitMaxOx))
+                float currentMinO2Level = -1;
+                if (mergedDay.GetSummarizedDayStatistic(Statistics.MinO2Level, ref currentMinO2Level))
                 {
-                    if (currentMinTitMaxOx == -1)
+                    if (currentMinO2Level == -1)
                     {
                         mergedDay.AddDayStatistic(Statistics.MinO2Level, calcsValues.minO2Saturation.CurrentValue);
                     }
-                    else if (calcsValues.minO2Saturation.CurrentValue < currentMinTitMaxOx)
+                    else if (calcsValues.minO2Saturation.CurrentValue < currentMinO2Level)
                     {
                         mergedDay.AddDayStatistic(Statistics.MinO2Level, calcsValues.minO2Saturation.CurrentValue);
                     }
@@ -872,10 +872,10 @@ namespace Zentevik.Obtedex.TherapySummarization.PTD
             }
             if (calcsValues.maxO2Saturation.CurrentValue > 0)
             {
-                float currentMaxTiMaxOx = -1;
-                if (mergedDay.GetSummarizedDayStatistic(Statistics.MaxO2Level, ref currentMaxTiMaxOx))
+                float currentMaxO2Level = -1;
+                if (mergedDay.GetSummarizedDayStatistic(Statistics.MaxO2Level, ref currentMaxO2Level))
                 {
-                    if (calcsValues.maxO2Saturation.CurrentValue > currentMaxTiMaxOx)
+                    if (calcsValues.maxO2Saturation.CurrentValue > currentMaxO2Level)
                     {
                         mergedDay.AddDayStatistic(Statistics.MaxO2Level, calcsValues.maxO2Saturation.CurrentValue);
                     }

@@ -43,7 +43,7 @@ namespace Zentevik.Obtedex.TherapySummarization.PTD
             waveformSessionsBySid = new Dictionary<uint, SessionInfo>();
             foreach (SessionInfo info in sessionStorage.GetSessionInfo().Values)
             {
-                IList<PeriodicChannelTypes> ctypesInfo = IsWaveFormSession(info);
+                IList<PeriodicChannelTypes> ctypesInfo = GetWaveFormChannelTypes(info);
                 info.ChannelTypes = ctypesInfo;
                 if (ctypesInfo.Count > 0)
                 {
@@ -57,7 +57,7 @@ namespace Zentevik.Obtedex.TherapySummarization.PTD
         /// Returns list of periodic channel types, if the passed-in summarized session has waveforms of 
         /// any periodic channel(s)
         /// </summary>
-        private IList<PeriodicChannelTypes> IsWaveFormSession(SessionInfo info)
+        private IList<PeriodicChannelTypes> GetWaveFormChannelTypes(SessionInfo info)
         {
             IList<PeriodicChannelTypes> ctypes = new List<PeriodicChannelTypes>();
 

@@ -64,23 +64,23 @@ namespace Zentevik.Obtedex.TherapySummarization.PTD
         /// The results are set into appropriate element of HistogramCountersAtOxygenSaturationData
         /// </summary>
         /// <param name="source"></param>
-        /// <param name="countersAtPressure"></param>
-        private void SetHistogramCounters(DeviceDataSource source, HistogramCountersAtO2SaturationLevel countersAtPressure)
+        /// <param name="countersAtO2SaturationLevel"></param>
+        private void SetHistogramCounters(DeviceDataSource source, HistogramCountersAtO2SaturationLevel countersAtO2SaturationLevel)
         {
-            int atPressure = countersAtPressure.O2SaturationLevel;
+            int o2SaturationLevel = countersAtO2SaturationLevel.O2SaturationLevel;
             HistogramCountersAtOxygenSaturationData histogramCountersAt = null;
-            foreach (HistogramCounterStatistic hcs in countersAtPressure)
+            foreach (HistogramCounterStatistic hcs in countersAtO2SaturationLevel)
             {
                 switch (hcs.CounterType)
                 {
                     case HistogramCounterTypes.O2SaturationSeconds:
-                        if (!oximetryHistogramContainer.secondsAtOximetryLevel.ContainsKey(atPressure))
+                        if (!oximetryHistogramContainer.secondsAtOximetryLevel.ContainsKey(o2SaturationLevel))
                         {
-                            oximetryHistogramContainer.secondsAtOximetryLevel.Add(atPressure, histogramCountersAt = new HistogramCountersAtOxygenSaturationData(atPressure));
+                            oximetryHistogramContainer.secondsAtOximetryLevel.Add(o2SaturationLevel, histogramCountersAt = new HistogramCountersAtOxygenSaturationData(o2SaturationLevel));
                         }
                         else
                         {
-                            histogramCountersAt = oximetryHistogramContainer.secondsAtOximetryLevel[atPressure];
+                            histogramCountersAt = oximetryHistogramContainer.secondsAtOximetryLevel[o2SaturationLevel];
                         }
                         break;
                 }
