@@ -19,7 +19,7 @@ namespace Zentevik.Obtedex.TherapySummarization.Tests
     {
         private static readonly DateTime Night = new DateTime(2026, 3, 1, 22, 0, 0);
 
-        #region Jobs
+        #region Summarized days and sessions
 
         [Fact]
         public void Summarize_OnePTD_FillsTheDayAndTheSession()
