@@ -358,7 +358,7 @@ namespace Zentevik.Obtedex.TherapySummarization.PTD
         /// <param name="daysWeKnowAboutInRange">The days to set up storage in.</param>
         private void InitializeDayStorage(List<DateTime> daysWeKnowAboutInRange)
         {
-            if(this._summaryType == SummarizationType.NonCumulative)
+            if(this._summaryType == SummarizationType.DetailedDay)
             {
                 this._sessionEventsToProcess = new HashSet<SessionEvents>
                 {
@@ -372,7 +372,7 @@ namespace Zentevik.Obtedex.TherapySummarization.PTD
                         SessionEvents.HumidityLevelSetting
                 };
             }
-            else if(this._summaryType == SummarizationType.Cumulative)
+            else if(this._summaryType == SummarizationType.Day)
             {
                 this._sessionEventsToProcess = new HashSet<SessionEvents>
                 {
@@ -494,7 +494,7 @@ namespace Zentevik.Obtedex.TherapySummarization.PTD
         /// <param name="args">The arguments provided along with the device event.</param>
         private void SetBlowerTimeDuration(Zentevik.Obtedex.TherapyDataContainers.PTD.Events.DeviceEvent sender, PTDEventArgs args)
         {
-            if (this._summaryType == SummarizationType.Cumulative)
+            if (this._summaryType == SummarizationType.Day)
             {
                 this.AddToDayEvents(SessionEvents.BlowerUsageEvent, sender, args);
             }
@@ -568,7 +568,7 @@ namespace Zentevik.Obtedex.TherapySummarization.PTD
 
         private void SetConnectTimeDuration(Zentevik.Obtedex.TherapyDataContainers.PTD.Events.DeviceEvent sender, PTDEventArgs args)
         {
-            if (this._summaryType == SummarizationType.Cumulative)
+            if (this._summaryType == SummarizationType.Day)
             {
                 this.AddToDayEvents(SessionEvents.EstimatedVentilatorDC, sender, args);
             }

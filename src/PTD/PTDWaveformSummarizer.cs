@@ -188,7 +188,7 @@ namespace Zentevik.Obtedex.TherapySummarization.PTD
                                 channelTypes.Add(currentType);
                             }
 
-                            if (_summaryType == SummarizationType.Summarized)
+                            if (_summaryType == SummarizationType.Day)
                             {
                                 RelativeTimePeriodicChannel relativePeriodicChannel = this.GetRelativeTimePeriodicChannel(day, pc, sessionID);
                                 relativeChannels.Add(relativePeriodicChannel);
