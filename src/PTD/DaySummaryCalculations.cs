@@ -856,27 +856,27 @@ namespace Zentevik.Obtedex.TherapySummarization.PTD
                                 summaryContainer.secondsOfExcessivePressure.TotalDuration +=  duration;
                                 break;
                             case TimeAtTypes.ClassicHumidifierModeDuration:
-                                summaryContainer.secondsOfClassicHumidification.AddValue((float)tStat.StatValue.TotalSeconds );
+                                summaryContainer.secondsOfClassicHumidification.AddValue((float)(tStat.StatValue.TotalSeconds * (duration.TotalSeconds / sessionConnectDuration.TotalSeconds)));
                                 summaryContainer.secondsOfClassicHumidification.TotalDuration +=  duration;
                                 break;
                             case TimeAtTypes.SystemOneHumidifierModeDuration:
-                                summaryContainer.secondsOfSystemOneHumidification.AddValue((float)tStat.StatValue.TotalSeconds );
+                                summaryContainer.secondsOfSystemOneHumidification.AddValue((float)(tStat.StatValue.TotalSeconds * (duration.TotalSeconds / sessionConnectDuration.TotalSeconds)));
                                 summaryContainer.secondsOfSystemOneHumidification.TotalDuration +=  duration;
                                 break;
                             case TimeAtTypes.HeatedTubeHumidifierModeDuration:
-                                summaryContainer.secondsOfHeatedTubeHumidification.AddValue((float)tStat.StatValue.TotalSeconds );
+                                summaryContainer.secondsOfHeatedTubeHumidification.AddValue((float)(tStat.StatValue.TotalSeconds * (duration.TotalSeconds / sessionConnectDuration.TotalSeconds)));
                                 summaryContainer.secondsOfHeatedTubeHumidification.TotalDuration +=  duration;
                                 break;
                             case TimeAtTypes.DisconnectedHumidifierModeDuration:
-                                summaryContainer.secondsOfDisconnectedHumidification.AddValue((float)tStat.StatValue.TotalSeconds );
+                                summaryContainer.secondsOfDisconnectedHumidification.AddValue((float)(tStat.StatValue.TotalSeconds * (duration.TotalSeconds / sessionConnectDuration.TotalSeconds)));
                                 summaryContainer.secondsOfDisconnectedHumidification.TotalDuration +=  duration;
                                 break;
                             case TimeAtTypes.ErrorHumidifierModeDuration:
-                                summaryContainer.secondsOfErrorHumidifcation.AddValue((float)tStat.StatValue.TotalSeconds );
+                                summaryContainer.secondsOfErrorHumidifcation.AddValue((float)(tStat.StatValue.TotalSeconds * (duration.TotalSeconds / sessionConnectDuration.TotalSeconds)));
                                 summaryContainer.secondsOfErrorHumidifcation.TotalDuration +=  duration;
                                 break;
                             case TimeAtTypes.PassoverHumidifierModeDuration:
-                                summaryContainer.secondsOfPassoverHumidification.AddValue((float)tStat.StatValue.TotalSeconds);
+                                summaryContainer.secondsOfPassoverHumidification.AddValue((float)(tStat.StatValue.TotalSeconds * (duration.TotalSeconds / sessionConnectDuration.TotalSeconds)));
                                 summaryContainer.secondsOfPassoverHumidification.TotalDuration +=  duration;
                                 break;
                         }

@@ -311,7 +311,7 @@ namespace Zentevik.Obtedex.TherapySummarization.PTD
                 DateTime disconnect = sessionStart + connectTime.RelativeTime + connectTime.Duration;
                 totalConnect = totalConnect + (disconnect - connect);
                 //if connect within day
-                if (connect >= currentDay && disconnect < nextDay)
+                if (connect >= currentDay && disconnect <= nextDay)
                     connectDayDuration += connectTime.Duration;
                 //if connect before day and disconnect within day
                 else if (connect < currentDay && disconnect > currentDay)

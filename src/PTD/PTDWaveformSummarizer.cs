@@ -331,7 +331,8 @@ namespace Zentevik.Obtedex.TherapySummarization.PTD
                     TimeSpan compressedChannelPeriod = CompressedChannel.DurationOfWavelet(waveLet);
                     DateTime compressedWaveletEndTime = waveLetDate + compressedChannelPeriod;
                     if ((waveLetDate >= day && waveLetDate < nextDay)
-                        || (compressedWaveletEndTime >= day && compressedWaveletEndTime < nextDay))
+                        || (compressedWaveletEndTime >= day && compressedWaveletEndTime < nextDay)
+                        || (waveLetDate <= day && compressedWaveletEndTime > nextDay))  // Takes up the entire day
                     {
                         channelType = channel.ChannelInfo.ChannelType;
                         result = true;

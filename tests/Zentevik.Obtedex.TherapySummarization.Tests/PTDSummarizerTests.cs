@@ -7,6 +7,7 @@ using Zentevik.Obtedex.TherapyDataContainers.PSTD;
 using Zentevik.Obtedex.TherapyDataContainers.PTD;
 using Zentevik.Obtedex.TherapyDataContainers.PTD.Events;
 using Zentevik.Obtedex.TherapyDataContainers.PTD.Periodic;
+using Zentevik.Obtedex.TherapyDataContainers.PTD.Statistics;
 using Zentevik.Obtedex.TherapyDataContainers.PTD.Statistics.Histogram;
 using Zentevik.Obtedex.TherapySummarization.PTD;
 
@@ -90,6 +91,23 @@ namespace Zentevik.Obtedex.TherapySummarization.Tests
         }
 
         [Fact]
+        public void Summarize_CompressedChannelCoveringAWholeDay_MarksThatDaysWaveform()
+        {
+            // 10:00 to 14:00 the next day is 22:00 to 02:00 two days on from a noon start of day, so 1 March lies wholly inside it.
+            DateTime start = new DateTime(2026, 3, 1, 10, 0, 0);
+            PatientTherapyDeviceData ptd = TherapyData.Ptd(1, TransportTypes.PAPII, TherapyData.Session(5, start, TimeSpan.FromHours(28)));
+            CompressedChannel pressure = new CompressedChannel { ChannelInfo = new ChannelInfo { ChannelType = PeriodicChannelTypes.Pressure } };
+            pressure.WaveLets.Add(start, new CompressedWavelet { Start = start, End = start.AddHours(28) });
+            ptd.ChannelSets[5] = new List<Channel> { pressure };
+
+            SummarizationReturnStatus result = TherapyData.Summarize(new List<PatientTherapyDeviceData> { ptd });
+
+            SessionInfo wholeDay = Assert.Single(result.PSTD.SummarizedDays[new DateTime(2026, 3, 1)].IntersectingSessions.Values).SessionInfo;
+            Assert.True(wholeDay.HasWaveForm);
+            Assert.Equal(new[] { PeriodicChannelTypes.Pressure }, wholeDay.ChannelTypes);
+        }
+
+        [Fact]
         public void SummarizeDetailedDays_GivesTheDaysWithoutTheSummaryDayEvents()
         {
             TherapySession first = TherapyData.Session(1, Night, TimeSpan.FromHours(2));
@@ -147,6 +165,7 @@ namespace Zentevik.Obtedex.TherapySummarization.Tests
             TherapySession session = TherapyData.Session(1, new DateTime(2026, 3, 1, 10, 0, 0), TimeSpan.FromHours(4));
             session.EventLog.RemoveAll(e => e.EventType == DeviceEventCategory.StatusEvents && e.EventSubTypeCode == 8);
             session.EventLog.Add(TherapyData.Event(DeviceEventCategory.StatusEvents, 8, TimeSpan.FromHours(1), TimeSpan.FromHours(2.5), 0));
+            session.TherapyDeviceSummary.Add(new TimeAtStatistic(TimeAtTypes.ClassicHumidifierModeDuration, TimeSpan.FromSeconds(10000)));
 
             SummarizationReturnStatus result = TherapyData.Summarize(new List<PatientTherapyDeviceData> { TherapyData.Ptd(1, TransportTypes.PAPII, session) });
 
@@ -167,6 +186,22 @@ namespace Zentevik.Obtedex.TherapySummarization.Tests
             // The session's histogram counts are shared by the days in proportion to their connect time.
             Assert.Equal(1.2f, first.DayHistograms[HistogramCounterAtMeasuredValue.Apnea][10][0].CpapCounterAtPressure, 4);
             Assert.Equal(1.8f, second.DayHistograms[HistogramCounterAtMeasuredValue.Apnea][10][0].CpapCounterAtPressure, 4);
+            Assert.Equal(4000f, first.DayStatistics[Statistics.SecondsOfClassicHumidification], 1);
+            Assert.Equal(6000f, second.DayStatistics[Statistics.SecondsOfClassicHumidification], 1);
+        }
+
+        [Fact]
+        public void Summarize_ConnectionEndingAtStartOfDay_CountsInTheDayBefore()
+        {
+            // 10:00 to 14:00 is 22:00 to 02:00 from a noon start of day; the mask is connected from 10:00 to 12:00.
+            TherapySession session = TherapyData.Session(1, new DateTime(2026, 3, 1, 10, 0, 0), TimeSpan.FromHours(4));
+            session.EventLog.RemoveAll(e => e.EventType == DeviceEventCategory.StatusEvents && e.EventSubTypeCode == 8);
+            session.EventLog.Add(TherapyData.Event(DeviceEventCategory.StatusEvents, 8, TimeSpan.Zero, TimeSpan.FromHours(2), 0));
+
+            SummarizationReturnStatus result = TherapyData.Summarize(new List<PatientTherapyDeviceData> { TherapyData.Ptd(1, TransportTypes.PAPII, session) });
+
+            DaySessionInfo firstPart = Assert.Single(result.PSTD.SummarizedDays[new DateTime(2026, 2, 28)].IntersectingSessions.Values);
+            Assert.Equal(TimeSpan.FromHours(2), firstPart.SessionConnectDurationInDay);
         }
 
         #endregion
