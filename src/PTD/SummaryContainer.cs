@@ -265,7 +265,7 @@ namespace Zentevik.Obtedex.TherapySummarization.PTD
 
             public void SetValue(float val)
             {
-                if (currentValue >= 0)
+                if (val >= 0)
                 {
                     this.notUsed = false;
                 }
